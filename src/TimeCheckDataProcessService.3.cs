@@ -105,8 +105,8 @@ namespace TimecheckDataProcess
                         {
                             // strLeaveDay is set here. It is later matched against "Full Day",
                             // "First Session" and "Second Session".
-                            strLeaveDay = CheckLeave(dtmCurrentDate, dtLeaveAppliedDetails.Rows[0]["Leave_FromDate"].ToString(), dtLeaveAppliedDetails.Rows[0]["Leave_ToDate"].ToString(), dtLeaveAppliedDetails.Rows[0]["Leave_SessionFrom"].ToString(), dtLeaveAppliedDetails.Rows[0]["Leave_SessionTo"].ToString());
-                            strLeaveType = GetLeaveCategory(dtLeaveAppliedDetails.Rows[0]["Type"].ToString());
+                            strLeaveDay = CheckLeave(dtmCurrentDate, dtLeaveAppliedDetails.Rows[i]["Leave_FromDate"].ToString(), dtLeaveAppliedDetails.Rows[i]["Leave_ToDate"].ToString(), dtLeaveAppliedDetails.Rows[i]["Leave_SessionFrom"].ToString(), dtLeaveAppliedDetails.Rows[i]["Leave_SessionTo"].ToString());
+                            strLeaveType = GetLeaveCategory(dtLeaveAppliedDetails.Rows[i]["Type"].ToString());
                             if (strLeaveType != string.Empty && strLeaveType == "Leave")
                             {
                                 if (int.Parse(Convert.ToString(dtLeaveAppliedDetails.Rows[i]["LeaveType_id"])) > 0)
@@ -1301,6 +1301,7 @@ namespace TimecheckDataProcess
                                 OleDbParameter UpQuery = new OleDbParameter("@UpdateQuery", strQuery);
                                 OleDbParameter[] arrParam = new OleDbParameter[1] { UpQuery };
                                 objDatafunction.SP_Execute(arrParam, "Proc_Ta_UpdateProcessedDataForService");
+                                CalculateDifferentAllowances(inEmployee_Code_Id, dtmCurrentDate, intShiftId, dblPhyHrsWork, strFNAttendanceCode, strANAttendanceCode, dtShiftWorkingHours);
                             }
                         }
 
@@ -1570,7 +1571,7 @@ namespace TimecheckDataProcess
                 {
                     // With no punch at all, the whole record is handed to the no-punch routine. It
                     // receives the leave, holiday and shift data gathered above.
-                    UpdateAttendance_PunchesNotAvailed(inProcess_Rec_ID, inEmployee_Id, inEmployee_Code_Id, inDate, isWeeklyOffHoursCalculated, intYearSettingId, intShiftId, dtmCurrentDate, dtShiftData, dtShiftWorkingHours, strShiftEffectiveHours, 0, intHolidayId,
+                    UpdateAttendance_PunchesNotAvailed(inProcess_Rec_ID, inEmployee_Id, inEmployee_Code_Id, inDate, isWeeklyOffHoursCalculated, intYearSettingId, intShiftId, dtmCurrentDate, dtShiftData, dtShiftWorkingHours, strShiftEffectiveHours, intAdditionalWeekOff, intHolidayId,
                         dtLeaveAppliedDetails, EarlyEntryCalc, lateExitCalc, strLeaveCode, strLeaveType);
                 }
 

@@ -1768,6 +1768,7 @@ namespace TimecheckDataProcess
                                 // The finished statement is handed as one parameter to
                                 // Proc_Ta_UpdateProcessedDataForService.
                                 objDatafunction.SP_Execute(parameterArray, "Proc_Ta_UpdateProcessedDataForService");
+                                CalculateDifferentAllowances(inEmployee_Code_Id, dtCurrDate, ShiftNo, dayofWorkingHrs, strAttndCode, strAttndCode2, dtTotalDuration);
                             }
                         }
                         catch (Exception ex)
