@@ -152,12 +152,16 @@ namespace TimecheckDataProcess.Tests
             Db.Scalar("INSERT INTO TA_Tbl_LeaveType (LeaveType_Id, LeaveType) VALUES (1, 'CL')");
             foreach (string code in new[] { "ABS", "ADD", "FULL", "HALF" })
                 Db.Employee(code);
+            Db.Employee("FADD", flexible: true);
+            Db.Employee("FTWO", flexible: true);
             Db.Employee("OFF", 3);
             Db.Employee("HOL", 4);
             string[] weeks = { "First Week", "Second Week", "Third Week", "Fourth Week", "Fifth Week" };
-            Db.Scalar("INSERT INTO TA_Tbl_AdditionalWeekOff VALUES ('ADD', ?, ?)", Day.DayOfWeek.ToString(), weeks[(Day.Day - 1) / 7]);
+            foreach (string code in new[] { "ADD", "FADD" })
+                Db.Scalar("INSERT INTO TA_Tbl_AdditionalWeekOff VALUES (?, ?, ?)", code, Day.DayOfWeek.ToString(), weeks[(Day.Day - 1) / 7]);
             Db.Scalar("INSERT INTO TA_Tbl_LeaveApplication (Employee_Code_Id, Type, LeaveType_id, Leave_FromDate, Leave_ToDate, Leave_SessionFrom, Leave_SessionTo) " +
-                "VALUES ('FULL', 'Leave', 1, ?, ?, 'First half', 'Second half'), ('HALF', 'Leave', 1, ?, ?, 'First half', 'First half')", Day, Day, Day, Day);
+                "VALUES ('FULL', 'Leave', 1, ?, ?, 'First half', 'Second half'), ('HALF', 'Leave', 1, ?, ?, 'First half', 'First half'), " +
+                "('FTWO', 'Leave', 1, ?, ?, 'First half', 'First half'), ('FTWO', 'LOP', 0, ?, ?, 'Second half', 'Second half')", Day, Day, Day, Day, Day, Day, Day, Day);
 
             Db.Cycle();
 
@@ -165,7 +169,10 @@ namespace TimecheckDataProcess.Tests
             Assert.Equal("Weekly Off", Db.Processed("OFF", Day)["Attendance"]);
             Assert.Equal(-1, Db.Processed("OFF", Day)["Shift_Id"]);
             Assert.Equal("Weekly Off", Db.Processed("ADD", Day)["ANAttendanceCode"]);
+            Assert.Equal("Weekly Off", Db.Processed("FADD", Day)["Attendance"]);
             Assert.Equal("Holiday", Db.Processed("HOL", Day)["FNAttendanceCode"]);
+            // Each leave row of the date is read: the flexible-hours day ends with the last one's category.
+            Assert.Equal("LOP", Db.Processed("FTWO", Day)["Attendance"]);
             DataRow full = Db.Processed("FULL", Day);
             Assert.Equal("CL", full["FNAttendanceCode"]);
             Assert.Equal("CL", full["ANAttendanceCode"]);
