@@ -13,6 +13,13 @@ namespace TimecheckDataProcess
     /// </summary>
     public class DataFunction
     {
+        private MySqlConnection Open()
+        {
+            MySqlConnection connection = new MySqlConnection(ConfigurationManager.AppSettings["ConnectionString"]);
+            connection.Open();
+            return connection;
+        }
+
         private MySqlCommand CreateCommand(MySqlConnection connection, OleDbParameter[] parameters, string procedureName)
         {
             MySqlCommand command = new MySqlCommand("CALL " + procedureName + "(" + string.Join(", ", Array.ConvertAll(parameters, p => "?")) + ")", connection);
@@ -23,28 +30,25 @@ namespace TimecheckDataProcess
             return command;
         }
 
-        private DataTable Fill(OleDbParameter[] parameters, string procedureName, string sql, string tableName)
+        private DataTable Fill(MySqlCommand command, string tableName)
         {
-            using (MySqlConnection connection = new MySqlConnection(ConfigurationManager.AppSettings["ConnectionString"]))
-            {
-                connection.Open();
-                MySqlCommand command = sql == null ? CreateCommand(connection, parameters, procedureName) : new MySqlCommand(sql, connection);
-                DataTable dtbl = new DataTable(tableName);
-                new MySqlDataAdapter(command).Fill(dtbl);
-                return dtbl;
-            }
+            DataTable dtbl = new DataTable(tableName);
+            new MySqlDataAdapter(command).Fill(dtbl);
+            return dtbl;
         }
 
         public DataTable SelectDatas(OleDbParameter[] parameters, string procedureName)
         {
-            return Fill(parameters, procedureName, null, procedureName);
+            using (MySqlConnection connection = Open())
+            {
+                return Fill(CreateCommand(connection, parameters, procedureName), procedureName);
+            }
         }
 
         public void SP_Execute(OleDbParameter[] parameters, string procedureName)
         {
-            using (MySqlConnection connection = new MySqlConnection(ConfigurationManager.AppSettings["ConnectionString"]))
+            using (MySqlConnection connection = Open())
             {
-                connection.Open();
                 CreateCommand(connection, parameters, procedureName).ExecuteNonQuery();
             }
         }
@@ -53,7 +57,7 @@ namespace TimecheckDataProcess
         public int SP_ExecuteWithReturn(OleDbParameter[] parameters, string procedureName)
         {
             DataTable dtbl = SelectDatas(parameters, procedureName);
-            if (dtbl.Rows.Count == 0 || dtbl.Columns.Count == 0 || dtbl.Rows[0][0] == DBNull.Value)
+            if (dtbl.Rows.Count == 0 || dtbl.Rows[0][0] == DBNull.Value)
                 return 0;
             return Convert.ToInt32(dtbl.Rows[0][0]);
         }
@@ -70,7 +74,10 @@ namespace TimecheckDataProcess
 
         public DataTable ExeQuery(string sql, string tableName)
         {
-            return Fill(null, null, sql, tableName);
+            using (MySqlConnection connection = Open())
+            {
+                return Fill(new MySqlCommand(sql, connection), tableName);
+            }
         }
     }
 }

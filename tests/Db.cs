@@ -29,19 +29,7 @@ namespace TimecheckDataProcess.Tests
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + EventLogFolder);
         }
 
-        public static object Scalar(string sql, params object[] values)
-        {
-            using (MySqlConnection connection = new MySqlConnection(ConfigurationManager.AppSettings["ConnectionString"]))
-            {
-                connection.Open();
-                MySqlCommand command = new MySqlCommand(sql, connection);
-                foreach (object value in values)
-                    command.Parameters.Add(new MySqlParameter { Value = value });
-                return command.ExecuteScalar();
-            }
-        }
-
-        public static DataRow Row(string sql, params object[] values)
+        static DataTable Query(string sql, object[] values)
         {
             using (MySqlConnection connection = new MySqlConnection(ConfigurationManager.AppSettings["ConnectionString"]))
             {
@@ -51,8 +39,21 @@ namespace TimecheckDataProcess.Tests
                     command.Parameters.Add(new MySqlParameter { Value = value });
                 DataTable table = new DataTable();
                 new MySqlDataAdapter(command).Fill(table);
-                return table.Rows.Count > 0 ? table.Rows[0] : null;
+                return table;
             }
+        }
+
+        /// <summary>Runs the statement; the first value of its first row, or null.</summary>
+        public static object Scalar(string sql, params object[] values)
+        {
+            DataTable table = Query(sql, values);
+            return table.Rows.Count > 0 ? table.Rows[0][0] : null;
+        }
+
+        public static DataRow Row(string sql, params object[] values)
+        {
+            DataTable table = Query(sql, values);
+            return table.Rows.Count > 0 ? table.Rows[0] : null;
         }
 
         /// <summary>The processed row of an employee's date.</summary>
@@ -65,14 +66,8 @@ namespace TimecheckDataProcess.Tests
         /// windowStart to today.</summary>
         public static void Reset(DateTime windowStart)
         {
-            using (MySqlConnection connection = new MySqlConnection(ConfigurationManager.AppSettings["ConnectionString"]))
-            {
-                connection.Open();
-                DataTable tables = new DataTable();
-                new MySqlDataAdapter("SHOW FULL TABLES WHERE Table_type = 'BASE TABLE'", connection).Fill(tables);
-                foreach (DataRow table in tables.Rows)
-                    new MySqlCommand("TRUNCATE TABLE `" + table[0] + "`", connection).ExecuteNonQuery();
-            }
+            foreach (DataRow table in Query("SHOW FULL TABLES WHERE Table_type = 'BASE TABLE'", new object[0]).Rows)
+                Scalar("TRUNCATE TABLE `" + table[0] + "`");
             Scalar("INSERT INTO TA_Tbl_Level (Level_Id, Level_Name, Parent_Id) VALUES (1, 'Company', NULL), (2, 'Office', 1)");
             Scalar("INSERT INTO TA_Tbl_MonthClosure (CompanyId, Month_EndDate) VALUES (1, ?)", windowStart.AddDays(-1));
             Scalar("INSERT INTO TA_Tbl_YearSettings (Year_FromDate, Year_ToDate) VALUES (?, ?)", Today.AddYears(-1), Today.AddYears(1));

@@ -9,13 +9,19 @@ namespace TimecheckDataProcess.Tests
     {
         static readonly DateTime Day = Db.Today.AddDays(-1);
 
-        [Fact]
-        public void ServiceStartsWorksOutAWaitingRowAndStopsOnSigterm()
+        /// <summary>A worked day of E1 whose row waits to be worked out.</summary>
+        static void WaitingRow()
         {
             Db.Reset(Day);
             Db.Employee("E1");
             Db.Punch("E1", Day, "09:00", "18:00");
             Db.Scalar("INSERT INTO TA_Tbl_ProcessedData (Employee_Id, Employee_Code_Id, ProcessDate) VALUES (1, 'E1', ?)", Day);
+        }
+
+        [Fact]
+        public void ServiceStartsWorksOutAWaitingRowAndStopsOnSigterm()
+        {
+            WaitingRow();
 
             Process host = Db.StartService(1, "");
 
@@ -29,10 +35,7 @@ namespace TimecheckDataProcess.Tests
         [Fact]
         public void PackageAttendanceWithPackageId155()
         {
-            Db.Reset(Day);
-            Db.Employee("E1");
-            Db.Punch("E1", Day, "09:00", "18:00");
-            Db.Scalar("INSERT INTO TA_Tbl_ProcessedData (Employee_Id, Employee_Code_Id, ProcessDate) VALUES (1, 'E1', ?)", Day);
+            WaitingRow();
 
             Db.Stop(Db.StartService(1, "155"));
 
