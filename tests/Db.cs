@@ -1,10 +1,10 @@
 using System;
-using System.Diagnostics;
-using System.Linq;
-using System.Threading;
 using System.Configuration;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using MySqlConnector;
 using TimecheckDataProcess;
 using Xunit;
