@@ -63,6 +63,7 @@ namespace TimecheckDataProcess
 					value2 = Convert.ToString(dtShift.Rows[0]["Shift_EndTime"]);
 				}
 			}
+			this.dtPermission = new DataTable();
 			// Holiday outranks weekly off, so a holiday on an off day is stored as "Holiday" and
 			// no leave or permission is looked at.
 			if (HolidayId != 0 || intShiftId == -1 || isAdditionalWeeklyOff == 1)
@@ -179,8 +180,7 @@ namespace TimecheckDataProcess
 				{
 					text = string.Empty;
 				}
-				// dtPermission is assigned only on this branch but read later for every branch, so
-				// holiday, weekly off and leave days reuse whatever an earlier call left in it.
+				// Permission is looked up only on this branch; the other branches write none.
 				this.dtPermission = this.CheckPermissionAppliedorNot(inEmployee_Code_Id, dtmDate);
 				if (this.dtPermission.Rows.Count > 0 && this.dtPermission.Rows[0]["No_Of_Hours"] != DBNull.Value && this.dtPermission.Rows[0]["No_Of_Hours"].ToString() != string.Empty)
 				{

@@ -150,6 +150,7 @@ namespace TimecheckDataProcess
                                     strANAttendanceCode = strLeaveType;
                                 }
                             }
+                            strLeaveCode = (strLeaveType == "Leave" ? strShortLeaveType : strLeaveType);
                         }
                     }
                 }
@@ -658,14 +659,11 @@ namespace TimecheckDataProcess
                                                 {
                                                     strClosingTime = DateTime.Parse(dtTemporaryWeekDay.Rows[ctr]["ClosingTime"].ToString()).ToShortTimeString();
                                                     // An AM closing time on a night shift falls after
-                                                    // midnight, so it moves to the next day. strHoliday
-                                                    // is also advanced here, and every later date built
-                                                    // from strHoliday in this method uses the new date.
+                                                    // midnight, so it moves to the next day.
                                                     if (blnNightShift_Flag && strClosingTime.Contains("AM"))
                                                     {
                                                         closingTimeInShort = strHoliday + " " + strClosingTime;
                                                         closingTimeInShort = DateTime.Parse(closingTimeInShort).AddDays(1).ToString();
-                                                        strHoliday = DateTime.Parse(strHoliday).AddDays(1).ToString("yyyy-MM-dd");
                                                     }
                                                     else
                                                     {
@@ -1080,12 +1078,12 @@ namespace TimecheckDataProcess
                                     _dblOTMinHrs = GraceTimeIn_Time_Span.TotalMinutes;
                                     // Overtime is kept only between the shift's minimum
                                     // (Shift_MinTimeOT) and maximum (Shift_MaxTimeOT) and is
-                                    // capped at the maximum. The kept minutes are then multiplied
+                                    // capped at a set maximum. The kept minutes are then multiplied
                                     // by the working-day OT rate. For example, with a minimum of
                                     // 30, a maximum of 120, 150 OT minutes and a rate of 1.5, the
                                     // cap gives 120 and 120 × 1.5 = 180 minutes. With 20 OT
                                     // minutes, which is under the minimum, OT becomes 0.
-                                    if ((_dblMinTrackOTWrkTime <= otHrs) && (otHrs <= _dblOTMinHrs))
+                                    if ((_dblMinTrackOTWrkTime <= otHrs) && (otHrs <= _dblOTMinHrs || _dblOTMinHrs == 0))
                                     {
                                         strOTMin = "Y";
                                     }
@@ -1119,8 +1117,8 @@ namespace TimecheckDataProcess
                             }
                         }
 
-                        // Minutes are converted to "HH:mm". Parsing it below as a DateTime only
-                        // works while the value stays under 24 hours.
+                        // Minutes are converted to "HH:mm", and read back below as minutes, so
+                        // 24 hours or more are kept.
                         strHoursWorked = ConvertMinutesToHoursMins(dblWorkedMins);
 
                         if (intShiftId == -1)
@@ -1131,8 +1129,7 @@ namespace TimecheckDataProcess
                         TimeSpan t1_sps = default(TimeSpan);
                         TimeSpan t2_sps = default(TimeSpan);
                         double extraworkHours = 0;
-                        DateTime dtWHrs = DateTime.Parse(strHoursWorked);
-                        t_sps = dtWHrs.TimeOfDay;
+                        t_sps = TimeSpan.FromMinutes(ConvertHoursMinsToMinutes(strHoursWorked));
                         if (intShiftId != -1 && strPunchTypes != "Y")
                         {
                             t1_sps = dtShiftWorkingHours.TimeOfDay;
@@ -1522,7 +1519,7 @@ namespace TimecheckDataProcess
                             
                             if (intShiftId > 0)
                             {
-                                strUpdateSql = strUpdateSql + ",WorkHrs = '" + dtShiftWorkingHours.ToString("hh:mm") + "'";
+                                strUpdateSql = strUpdateSql + ",WorkHrs = '" + dtShiftWorkingHours.ToString("HH:mm") + "'";
                                 if (getStartTime != "")
                                     strUpdateSql += ",Shift_StartTime = '" + DateTime.Parse(getStartTime).ToString("hh:mm tt") + "'";
                                 if (getEndTime != "")

@@ -147,8 +147,8 @@ namespace TimecheckDataProcess
             string sHourMinute = string.Empty;
             string strTime;
 
-            // The separator is '.', which only appears in TimeSpan text when there is a whole-day
-            // part.
+            // The separator is '.', which TimeSpan text has before a whole-day part and before
+            // fractional seconds.
             strTime = Convert.ToString(tsDayHoursMins);
             sArraysStr = strTime.Split(sSeparator);
 
@@ -157,7 +157,7 @@ namespace TimecheckDataProcess
             // TimeSpan.ToString writes "d.hh:mm:ss" once the span reaches a whole day, so the part
             // before the dot is the day count and is turned into hours; a span of 1 day 2:05 gives
             // "26:05".
-            if (sArraysStr.Length > 1)
+            if (sArraysStr.Length > 1 && tsDayHoursMins.Days != 0)
             {
                 Hour = Convert.ToInt32(sArraysStr[0]);
                 Hour *= 24;
@@ -690,6 +690,7 @@ namespace TimecheckDataProcess
         }
         public string GetLevelId(string inClk_EmpId, string inClk_Date)
         {
+            gstrCompanyId = "0";
             try
             {
                 DataTable objDataTable = new DataTable();
@@ -708,8 +709,8 @@ namespace TimecheckDataProcess
 
                     if (objDataTable.Rows.Count != 0)
                     {
-                        // The first column of the first row is kept as the id; with no rows "0" is
-                        // used, and on error the previous field value is returned.
+                        // The first column of the first row is kept as the id; with no rows or on
+                        // error "0" is returned.
                         gstrCompanyId = Convert.ToString(objDataTable.Rows[0][0]);
                     }
                     else
@@ -732,6 +733,7 @@ namespace TimecheckDataProcess
         }
         public int GetCompanyId(int LevelId)
         {
+            gintCompanyId = 0;
             try
             {
                 DataTable dtblLevelManagement = new DataTable();
@@ -747,8 +749,7 @@ namespace TimecheckDataProcess
 
                     if (dtblLevelManagement.Rows.Count > 0)
                     {
-                        // Without a matching row or on error, the value left in gintCompanyId from
-                        // an earlier call is returned.
+                        // Without a matching row or on error, 0 is returned.
                         gintCompanyId = int.Parse(Convert.ToString(dtblLevelManagement.Rows[0]["Id"]));
                     }
             }

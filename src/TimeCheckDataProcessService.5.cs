@@ -382,6 +382,8 @@ namespace TimecheckDataProcess
                 Dt = objDatafunction.SelectDatas(selectParam, "Proc_Ta_CheckAdditionalWeekOffForService");
                 for (int i = 0; i < Dt.Rows.Count; i++)
                 {
+                    intWeek = 0;
+                    intDay = 0;
                     if (Dt.Rows[i]["Addl_WeekOff_Day"] != DBNull.Value && Convert.ToString(Dt.Rows[i]["Addl_WeekOff_Day"]) != string.Empty)
                     {
                         // GetWeekDay returns 0 for a name it does not know. Together with intWeek
@@ -415,10 +417,10 @@ namespace TimecheckDataProcess
                     }
                     if (intWeek != 0 && intDay != 0)
                     {
-                        // Builds the 1st of dtmDate's month as "M/01/yyyy" and parses it with the
-                        // current culture.
+                        // Builds the 1st of dtmDate's month as "M/01/yyyy" and parses it as
+                        // month/day/year, whatever the current culture.
                         strdate = dtmDate.Month + "/01/" + dtmDate.Year;
-                        Generatedate = DateTime.Parse(strdate);
+                        Generatedate = DateTime.Parse(strdate, System.Globalization.CultureInfo.InvariantCulture);
                         string strWeek = ((Generatedate.DayOfWeek).ToString());
                         int intGenerateDatedDay = GetWeekDay(strWeek);
                         // Counts the days from the 1st of the month to the first date that falls

@@ -34,16 +34,17 @@ namespace TimecheckDataProcess
 
                 dt = objDatafunction.SelectDatas(prams, "CalculateSpecialOvertimeOnWeeklyAndHolidays");
 
-                // With no rows returned, the six fields keep whatever values they already had.
+                // With no rows returned, the six fields keep whatever values they already had; a NULL
+                // column leaves its own field as it was.
                 if (dt.Rows.Count > 0)
                 {
-                    if (dt.Rows[0]["Normal"] != null)
+                    if (dt.Rows[0]["Normal"] != DBNull.Value)
                         NormalOTmins = Convert.ToDouble(dt.Rows[0]["Normal"]);
 
-                    if (dt.Rows[0]["Special1"] != null)
+                    if (dt.Rows[0]["Special1"] != DBNull.Value)
                         Spec_OTmins1 = Convert.ToDouble(dt.Rows[0]["Special1"]);
 
-                    if (dt.Rows[0]["Special2"] != null)
+                    if (dt.Rows[0]["Special2"] != DBNull.Value)
                         Spec_OTmins2 = Convert.ToDouble(dt.Rows[0]["Special2"]);
 
                     // A multiplier of zero zeroes all parts. Otherwise each part is scaled, e.g.

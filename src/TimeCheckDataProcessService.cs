@@ -949,17 +949,6 @@ namespace TimecheckDataProcess
                                                     DateTime dateNow = DateTime.Parse(strTemporaryHolidayClossTime);
                                                     dateNow = dateNow.AddDays(1);
                                                     strTemporaryHolidayClossTime = dateNow.ToString();
-
-                                                    dateNow = DateTime.Parse(strFromDate1);
-                                                    dateNow = dateNow.AddDays(1);
-                                                    // strFromDate1 is moved to the next day here and
-                                                    // stays moved for the rest of the method. Every
-                                                    // later DateTime built from strFromDate1 then falls
-                                                    // on the day after the processing date: the
-                                                    // first-half comparisons, the shift end, the
-                                                    // early-out limit and the early-entry check. Only
-                                                    // dtCurrDate still holds the processing date.
-                                                    strFromDate1 = dateNow.ToString("yyyy-MM-dd");
                                                 }
                                                 else if (Is24HrsShift)
                                                 {
@@ -974,9 +963,8 @@ namespace TimecheckDataProcess
                                                 // A closing time outside the shift window is dropped
                                                 // from strHolidayClossTime, so the shift end stays
                                                 // as configured. strTemporaryHolidayClossTime keeps
-                                                // its value, though. That non-empty value still
-                                                // keeps the early-out adjustment below out of the
-                                                // plain night-shift branch.
+                                                // its value, though, so the early-out adjustment
+                                                // below moves that end in its closing branch.
                                                 if (!(shiftStartTime <= DateTime.Parse(strTemporaryHolidayClossTime) && shiftEndtime >= DateTime.Parse(strTemporaryHolidayClossTime)))
                                                 {
                                                     strHolidayClossTime = string.Empty;
@@ -1118,8 +1106,9 @@ namespace TimecheckDataProcess
                                 {
                                     earlyOutLimit = earlyOutLimit.AddDays(1);
                                 }
-                                else if ((isSameDate || Is24HrsShift) && strHolidayClossTime.Contains("AM") && strAttndCode2 != "CL")
+                                else if ((isSameDate || Is24HrsShift) && (strHolidayClossTime == string.Empty || strHolidayClossTime.Contains("AM")) && strAttndCode2 != "CL")
                                 {
+                                    earlyOutLimit = earlyOutLimit.AddDays(1);
                                     shiftEndDateTime = shiftEndDateTime.AddDays(1);
                                 }
                             }
@@ -1173,8 +1162,8 @@ namespace TimecheckDataProcess
                                 else
                                 {
                                     // Without No_Of_Hours the permission span, To minus From, is
-                                    // used. If that permission also covers the shift end, worked
-                                    // minutes drop by the same span.
+                                    // used. Worked minutes already stop at a permission that
+                                    // covers the shift end.
                                     DateTime PermissionToTime = Convert.ToDateTime(Convert.ToString(dtPermissionEndtime.Rows[0]["Permission_ToTime"]));
                                     DateTime PermissionFromTime = Convert.ToDateTime(Convert.ToString(dtPermissionEndtime.Rows[0]["Permission_FromTime"]));
 
@@ -1182,12 +1171,6 @@ namespace TimecheckDataProcess
                                     TimeSpan ts = dtTotalDuration.Subtract(Convert.ToDateTime(updatePerHrsD.ToString()));
                                     dtTotalDuration = Convert.ToDateTime(ts.ToString());
                                     strTotDuration = GetTotalHours(ts);
-
-                                    if (shiftEndtime >= dtmPermissionFromDateTime && shiftEndtime <= dtmPermissionToDateTime)
-                                    {
-                                        TimeSpan per = dtmPermissionToDateTime.Subtract(dtmPermissionFromDateTime);
-                                        dayofWorkingHrs -= per.TotalMinutes;
-                                    }
                                 }
                             }
 
@@ -1304,8 +1287,7 @@ namespace TimecheckDataProcess
 
                         // The text is parsed back so that dayofWorkingHrs3 matches the rounded
                         // HH:mm exactly. At 1440 worked minutes or more the hour part is 24 or
-                        // above. TimeSpan accepts that, but the DateTime.Parse(dayofWorkingHrs2)
-                        // calls further down do not.
+                        // above, which TimeSpan accepts.
                         int hr4 = int.Parse(dayofWorkingHrs2.Split(':')[0]);
                         int mn3 = int.Parse(dayofWorkingHrs2.Split(':')[1]);
 
@@ -1341,7 +1323,7 @@ namespace TimecheckDataProcess
                                         {
                                             // Extra time is worked time minus expected duration.
                                             // Example: 09:15 worked on an 08:00 shift gives 01:15.
-                                            tsActualWorked = DateTime.Parse(dayofWorkingHrs2).TimeOfDay;
+                                            tsActualWorked = dayofWorkingHrs3;
                                             tsShiftDuration = dtTotalDuration.TimeOfDay;
                                             otEligibleFlag = "N";
 
@@ -1371,14 +1353,11 @@ namespace TimecheckDataProcess
                                                 tsOTOverShift = dtTotalDuration.TimeOfDay;
                                                 tsOTOverShift = tsOTHrs - tsOTOverShift;
 
-                                                // With Shift_MaxTimeOT unset, maxOTTime stays zero.
-                                                // Any positive excess then skips the middle branch
-                                                // and lands in the last one, where it is capped at
-                                                // zero minutes unless the employee is both OT and
-                                                // comp-off eligible. Example: with min 00:30 and max
-                                                // 03:00, an excess of 02:00 gives 120 minutes. An
-                                                // excess of 04:00 gives 180, or 240 when both flags
-                                                // are "True".
+                                                // With Shift_MaxTimeOT unset, maxOTTime stays zero
+                                                // and the excess is not capped. Example: with min
+                                                // 00:30 and max 03:00, an excess of 02:00 gives 120
+                                                // minutes. An excess of 04:00 gives 180, or 240 when
+                                                // the employee is both OT and comp-off eligible.
                                                 if (tsOTOverShift < minOTTime)
                                                 {
                                                     otMins = 0;
@@ -1391,7 +1370,7 @@ namespace TimecheckDataProcess
                                                 }
                                                 else if (tsOTOverShift >= maxOTTime)
                                                 {
-                                                    if (inOT_Eligible == "True" && InCompoffEligible == "True")
+                                                    if ((inOT_Eligible == "True" && InCompoffEligible == "True") || maxOTTime == TimeSpan.Zero)
                                                         otMins = tsOTOverShift.TotalMinutes;
                                                     else
                                                         otMins = maxOTTime.TotalMinutes;
@@ -1423,8 +1402,16 @@ namespace TimecheckDataProcess
                                     }
                                     else
                                     {
-                                        strHrsExtra = ConvertMinutesToHoursMins(nrmlot);
-                                        dblExtraMins = nrmlot;
+                                        // Without defined work hours, the time past the shift end
+                                        // is the overtime, when after-shift overtime is allowed.
+                                        if (Convert.ToString(dtTime.Rows[0]["AfterShiftTime"]) == "True")
+                                        {
+                                            GetOvertimeDetails(dtDInTime, dtDOutTime, gintCompanyId, intExtraMins, strWrkOt, inIsOTRoundOff, inShiftSettingsId, "", ShiftNo, dtCurrDate);
+                                            strNormOT = strNormalOT;
+                                            nrmlot = NormalOTmins;
+                                        }
+                                        strHrsExtra = ConvertMinutesToHoursMins(intExtraMins);
+                                        dblExtraMins = intExtraMins;
                                     }
                                 }
                             }
@@ -1437,7 +1424,7 @@ namespace TimecheckDataProcess
                                 nrmlot = 0;
                                 if (ShiftNo != -1)
                                 {
-                                    tsActualWorked = DateTime.Parse(dayofWorkingHrs2).TimeOfDay;
+                                    tsActualWorked = dayofWorkingHrs3;
                                     tsShiftDuration = dtTotalDuration.TimeOfDay;
                                     otEligibleFlag = "N";
                                     if (tsActualWorked > tsShiftDuration)
@@ -1452,7 +1439,7 @@ namespace TimecheckDataProcess
                                 {
                                     // With ShiftNo -1, tsShiftDuration is still zero, so all
                                     // worked time counts as extra.
-                                    tsActualWorked = DateTime.Parse(dayofWorkingHrs2).TimeOfDay;
+                                    tsActualWorked = dayofWorkingHrs3;
                                     tsExtraHrs = tsActualWorked - tsShiftDuration;
                                     strHrsExtra = GetTotalHours(tsExtraHrs);
                                     intExtraMins = Convert.ToDouble(tsExtraHrs.TotalMinutes);
@@ -1463,7 +1450,7 @@ namespace TimecheckDataProcess
                         else
                         {
                             // On a holiday all worked time is extra.
-                            tsActualWorked = DateTime.Parse(dayofWorkingHrs2).TimeOfDay;
+                            tsActualWorked = dayofWorkingHrs3;
                             tsExtraHrs = tsActualWorked;
                             strHrsExtra = GetTotalHours(tsExtraHrs);
                             intExtraMins = Convert.ToDouble(tsExtraHrs.TotalMinutes);

@@ -1,7 +1,9 @@
 using System;
 using System.Configuration;
 using System.Data;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace TimecheckDataProcess.Tests
@@ -120,9 +122,14 @@ namespace TimecheckDataProcess.Tests
         public void OnePunchOnly()
         {
             Db.Reset(Day.AddDays(-1));
+            Db.Scalar("INSERT INTO TA_Tbl_Level (Level_Id, Level_Name, Parent_Id) VALUES (3, 'Holiday Today', 1)");
+            Db.Scalar("INSERT INTO TA_Tbl_Holiday (Holiday_Id, Holiday_Name, Holiday_Date) VALUES (1, 'Festival', ?)", Day);
+            Db.Scalar("INSERT INTO TA_Tbl_HolidayLevels (Holiday_Id, LevelId) VALUES (1, 3)");
             Db.Employee("E1");
+            Db.Employee("F1", 3, flexible: true);
             Db.Punch("E1", Day.AddDays(-1), "09:30", null);
             Db.Punch("E1", Day, null, "18:00");
+            Db.Punch("F1", Day, "09:00", null);
 
             Db.Cycle();
 
@@ -139,6 +146,8 @@ namespace TimecheckDataProcess.Tests
             Assert.Equal("6:00 PM", row["OutTime"]);
             Assert.Equal("Absent", row["FNAttendanceCode"]);
             Assert.Equal("Present", row["ANAttendanceCode"]);
+            // A holiday has no shift hours to expect.
+            Assert.Equal("00:00", Db.Processed("F1", Day)["WorkHrs"]);
         }
 
         [Fact]
@@ -155,7 +164,10 @@ namespace TimecheckDataProcess.Tests
             Db.Employee("FADD", flexible: true);
             Db.Employee("FTWO", flexible: true);
             Db.Employee("OFF", 3);
+            Db.Employee("PERM");
             Db.Employee("HOL", 4);
+            Db.Scalar("INSERT INTO TA_Tbl_Permission (Employee_Code_Id, Permission_FromTime, Permission_ToTime, No_Of_Hours) VALUES ('PERM', ?, ?, '01:00')",
+                Day.AddHours(9), Day.AddHours(10));
             string[] weeks = { "First Week", "Second Week", "Third Week", "Fourth Week", "Fifth Week" };
             foreach (string code in new[] { "ADD", "FADD" })
                 Db.Scalar("INSERT INTO TA_Tbl_AdditionalWeekOff VALUES (?, ?, ?)", code, Day.DayOfWeek.ToString(), weeks[(Day.Day - 1) / 7]);
@@ -171,6 +183,9 @@ namespace TimecheckDataProcess.Tests
             Assert.Equal("Weekly Off", Db.Processed("ADD", Day)["ANAttendanceCode"]);
             Assert.Equal("Weekly Off", Db.Processed("FADD", Day)["Attendance"]);
             Assert.Equal("Holiday", Db.Processed("HOL", Day)["FNAttendanceCode"]);
+            // The permission of the employee worked out before does not carry over.
+            Assert.Equal("01:00", Db.Processed("PERM", Day)["PermissionHrs"]);
+            Assert.Equal("00:00", Db.Processed("HOL", Day)["PermissionHrs"]);
             // Each leave row of the date is read: the flexible-hours day ends with the last one's category.
             Assert.Equal("LOP", Db.Processed("FTWO", Day)["Attendance"]);
             DataRow full = Db.Processed("FULL", Day);
@@ -181,6 +196,19 @@ namespace TimecheckDataProcess.Tests
             Assert.Equal("CL", half["FNAttendanceCode"]);
             Assert.Equal("Absent", half["ANAttendanceCode"]);
             Assert.Equal(0.5m, half["TotalDays"]);
+
+            // Under a day-first culture the first Monday of December 2026 is still the 7th.
+            Db.Scalar("INSERT INTO TA_Tbl_AdditionalWeekOff VALUES ('GB', 'Monday', 'First Week')");
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+            try
+            {
+                Assert.Equal(1, new TimeCheckDataProcessService().CheckAdditionalWeekOff(new DateTime(2026, 12, 7), "GB"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -193,6 +221,8 @@ namespace TimecheckDataProcess.Tests
             Db.Scalar("INSERT INTO TA_Tbl_WeeklyOff (LevelId, WeekOff_Day) VALUES (2, ?)", start.AddDays(1).DayOfWeek.ToString());
             Db.Scalar("INSERT INTO TA_Tbl_SpecialOTSettings (CompanyId, Special1_FromTime, Special1_ToTime, Special2_FromTime, Special2_ToTime) VALUES (1, '12:00', '13:00', '20:00', '06:00')");
             Db.Employee("E1");
+            Db.Employee("F1", flexible: true);
+            Db.Punch("F1", start.AddDays(3), "09:00", "22:30");
             Db.Punch("E1", start, "09:00", "13:00");
             Db.Punch("E1", start.AddDays(1), "09:00", "10:50");
             Db.Punch("E1", start.AddDays(2), "09:00", "19:30");
@@ -225,6 +255,53 @@ namespace TimecheckDataProcess.Tests
             Db.Scalar("UPDATE TA_Tbl_ProcessedData SET ProcessFlag = 0");
             Db.Cycle();
             Assert.Equal("01:30", Db.Processed("E1", start.AddDays(1))["OffOT"]);
+
+            // Without defined work hours the time past the shift end is the overtime.
+            Db.Scalar("UPDATE TA_Tbl_BasicShiftSettings SET DefinedWorkhrs = 0");
+            Db.Scalar("UPDATE TA_Tbl_ProcessedData SET ProcessFlag = 0");
+            Db.Cycle();
+            working = Db.Processed("E1", start.AddDays(2));
+            Assert.Equal("01:30", working["HrsExtra"]);
+            Assert.Equal("00:30", working["NormOT"]);
+            Assert.Equal("01:00", working["SPEC_NormOT1"]);
+
+            // A shift without a maximum does not cap the overtime.
+            Db.Scalar("UPDATE TA_Tbl_BasicShiftSettings SET DefinedWorkhrs = 1");
+            Db.Scalar("UPDATE TA_Tbl_Shift SET Shift_MaxTimeOT = '00:00'");
+            Db.Scalar("UPDATE TA_Tbl_ProcessedData SET ProcessFlag = 0");
+            Db.Cycle();
+            working = Db.Processed("E1", start.AddDays(3));
+            Assert.Equal("01:00", working["NormOT"]);
+            Assert.Equal("02:30", working["SPEC_NormOT2"]);
+            Assert.Equal("05:30", Db.Processed("F1", start.AddDays(3))["NormOT"]);
+        }
+
+        [Fact]
+        public void ShiftsPastMidnight()
+        {
+            Db.Reset(Day.AddDays(-1));
+            Db.Scalar("INSERT INTO TA_Tbl_Shift (Shift_Id, Shift_Name, Shift_StartTime, Shift_EndTime, Shift_TotalWorkingHours, Shift_FirstHalf_EndTime, " +
+                "Shift_SecondHalf_StartTime, Shift_FirstHalfWorkingHours, Shift_SecondHalfWorkingHours, Shift_GraceInTime, Shift_GraceOutTime, `24HrsShift`) " +
+                "VALUES (2, 'Night', '10:00 PM', '06:00 AM', '08:00', '02:00 AM', '02:00 AM', '04:00', '04:00', '00:10', '00:00', 0), " +
+                "(3, 'Whole day', '09:00 AM', '09:00 AM', '00:00', '09:00 PM', '09:00 PM', '12:00', '12:00', '00:10', '00:00', 1)");
+            Db.Scalar("INSERT INTO TA_Tbl_TemWeekday (TempWeekday_Id, TempWeekday_FromDate, TempWeekday_ToDate, ClosingTime, ShiftId) VALUES (1, ?, ?, '04:00 AM', '2')", Day.AddDays(-1), Day.AddDays(-1));
+            Db.Scalar("INSERT INTO Ta_Tbl_Temporary_WeeklyOff_Levels (TempWeekday_Id, LevelId) VALUES (1, 2)");
+            foreach (string code in new[] { "N1", "N2", "W1", "W2" })
+                Db.Employee(code, flexible: code.EndsWith("2"));
+            Db.Scalar("UPDATE TA_Tbl_ShiftRoster SET Shift_Id = IF(Employee_Id < 3, 2, 3)");
+            Db.Punch("N1", Day.AddDays(-1), "22:00", "03:00", 1);
+            Db.Punch("N2", Day.AddDays(-1), "22:00", "03:00", 1);
+            Db.Punch("W1", Day.AddDays(-1), "09:00", "09:00", 1);
+            Db.Punch("W2", Day.AddDays(-1), "09:00", "09:00", 1);
+
+            Db.Cycle();
+
+            // The day closes at 04:00 AM, the next morning: leaving at 03:00 is an hour early.
+            Assert.Equal("01:00", Db.Processed("N1", Day.AddDays(-1))["EarlyOut"]);
+            Assert.Equal("01:00", Db.Processed("N2", Day.AddDays(-1))["EarlyOut"]);
+            // A whole 24-hour shift worked is written, in both calculations.
+            Assert.Equal("24:00", Db.Processed("W1", Day.AddDays(-1))["HrsWork"]);
+            Assert.Equal("24:00", Db.Processed("W2", Day.AddDays(-1))["HrsWork"]);
         }
 
         [Fact]
@@ -235,6 +312,11 @@ namespace TimecheckDataProcess.Tests
             Db.Scalar("INSERT INTO TA_Tbl_Permission (Employee_Code_Id, Permission_FromTime, Permission_ToTime, No_Of_Hours) VALUES ('E1', ?, ?, '01:00')",
                 Day.AddHours(9), Day.AddHours(10));
             Db.Punch("E1", Day, "10:15", "18:00");
+            // Without No_Of_Hours, a permission to the shift end: work counts up to its start.
+            Db.Employee("E2");
+            Db.Scalar("INSERT INTO TA_Tbl_Permission (Employee_Code_Id, Permission_FromTime, Permission_ToTime) VALUES ('E2', ?, ?)",
+                Day.AddHours(16), Day.AddHours(18));
+            Db.Punch("E2", Day, "09:00", "18:10");
 
             Db.Cycle();
 
@@ -242,6 +324,7 @@ namespace TimecheckDataProcess.Tests
             Assert.Equal("01:00", row["PermissionHrs"]);
             Assert.Equal(60m, row["PermissionHrsInMins"]);
             Assert.Equal("00:15", row["LateIn"]);
+            Assert.Equal("06:00", Db.Processed("E2", Day)["HrsWork"]);
         }
 
         [Fact]
@@ -295,14 +378,16 @@ namespace TimecheckDataProcess.Tests
         {
             Db.Reset(Day);
             Db.Employee("E1");
-            // A forgotten out punch a day later: 25 hours cannot be read back as a time of day.
-            Db.Punch("E1", Day, "08:00", "09:00", 1);
+            // Permission hours that are not a time of day.
+            Db.Scalar("INSERT INTO TA_Tbl_Permission (Employee_Code_Id, Permission_FromTime, Permission_ToTime, No_Of_Hours) VALUES ('E1', ?, ?, 'one')",
+                Day.AddHours(12), Day.AddHours(13));
+            Db.Punch("E1", Day, "09:00", "18:00");
 
             Db.Cycle();
 
             DataRow row = Db.Processed("E1", Day);
             Assert.Equal(2, row["ProcessFlag"]);
-            Assert.Contains("24:00", (string)row["ErrorMessage"]);
+            Assert.NotEmpty((string)row["ErrorMessage"]);
             Assert.Contains(Directory.GetFiles(Path.Combine(Db.EventLogFolder, "Application"), "*", SearchOption.AllDirectories),
                 file => File.ReadAllText(file).Contains("ProcessRecID : " + row["Process_Rec_ID"] + ";"));
         }
