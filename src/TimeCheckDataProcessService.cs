@@ -37,7 +37,7 @@ namespace TimecheckDataProcess
                 bool blnLast = false;
                 bool Is24HrsShift = false;
                 bool isTotDurationChanged = false;
-                string flag = string.Empty;
+                string strAttendance = string.Empty;
                 string strAttndCode = "Absent";
                 string strAttndCode2 = "Absent";
                 DateTime shftStrtDateTime = new DateTime();
@@ -77,8 +77,8 @@ namespace TimecheckDataProcess
                 {
                     OleDbParameter parFromDateOnCheckHoliday = new OleDbParameter("@FromDate", strFromDate1);
                     OleDbParameter parHolidayType = new OleDbParameter("@HolidayType", "G");
-                    OleDbParameter Blocation = new OleDbParameter("@EmployeeAutoId", inEmployee_Id);
-                    OleDbParameter[] parameterArr = new OleDbParameter[3] { parFromDateOnCheckHoliday, parHolidayType, Blocation };
+                    OleDbParameter parEmployeeAutoId = new OleDbParameter("@EmployeeAutoId", inEmployee_Id);
+                    OleDbParameter[] parameterArr = new OleDbParameter[3] { parFromDateOnCheckHoliday, parHolidayType, parEmployeeAutoId };
                     // Any non-zero result marks the date as a holiday for both halves.
                     intCheckHoliday = objDatafunction.SP_ExecuteWithReturn(parameterArr, "Proc_TA_CheckHolidayForService");
                     if (intCheckHoliday != 0)
@@ -425,8 +425,8 @@ namespace TimecheckDataProcess
 
                     if (strPunchInTime != string.Empty && strPunchOutTime != string.Empty)
                     {
-                        bool isSameDate = false;
-                        bool boolVal = false;
+                        bool isNightShift = false;
+                        bool isFirstHalfEndNextDay = false;
 
                         DateTime shiftStartTime = new DateTime();
                         DateTime shiftEndtime = new DateTime();
@@ -446,13 +446,13 @@ namespace TimecheckDataProcess
 
                         // The "hh:mm:ss tt" form puts the AM/PM designator at index 9, e.g.
                         // "10:00:00 PM". A PM start with an AM end, such as 22:00 to 06:00, means
-                        // the shift crosses midnight. In that case isSameDate is set and the end
+                        // the shift crosses midnight. In that case isNightShift is set and the end
                         // moves to the next day. This relies on the current culture giving a
                         // two-letter designator. Without one the text is eight characters long and
                         // Substring throws.
                         if (shifttimes.Substring(9, 2) == "PM" && shifttime.Substring(9, 2) == "AM")
                         {
-                            isSameDate = true;
+                            isNightShift = true;
                             shiftEndtime = shiftEndtime.AddDays(1);
                         }
 
@@ -463,11 +463,11 @@ namespace TimecheckDataProcess
 
                         // strFirstHalfEndTime must end with AM or PM for this test. A PM start
                         // with an AM first-half end puts the first-half end on the next day, and
-                        // boolVal records that. When the shift starts PM and the first-half end is
-                        // empty, Substring throws and the outer catch marks the row.
+                        // isFirstHalfEndNextDay records that. When the shift starts PM and the
+                        // first-half end is empty, Substring throws and the outer catch marks the row.
                         if (shifttimes.Substring(shifttimes.Length - 2, 2) == "PM" && strFirstHalfEndTime.Substring(strFirstHalfEndTime.Length - 2, 2) == "AM")
                         {
-                            boolVal = true;
+                            isFirstHalfEndNextDay = true;
                             shiftFirsthalfastTime = shiftFirsthalfastTime.AddDays(1);
                         }
 
@@ -478,13 +478,13 @@ namespace TimecheckDataProcess
                                 // strTotDurationForPermissionHrs stays "00:00". A straight shift
                                 // is therefore Present whenever the last out is not before the
                                 // first in.
-                                TimeSpan stsm = TimeSpan.Parse(strTotDurationForPermissionHrs);
+                                TimeSpan tsPermissionHrs = TimeSpan.Parse(strTotDurationForPermissionHrs);
 
                                 if (strFirstIn != "" && strLastOut != string.Empty)
                                 {
                                     DateTime intm = DateTime.Parse(strLastOut);
                                     TimeSpan ts3 = intm.Subtract(DateTime.Parse(strFirstIn));
-                                    strAttndCode = strAttndCode2 = (ts3.TotalMinutes >= stsm.TotalMinutes ? "Present" : "Absent");
+                                    strAttndCode = strAttndCode2 = (ts3.TotalMinutes >= tsPermissionHrs.TotalMinutes ? "Present" : "Absent");
                                 }
                             }
                         }
@@ -498,7 +498,7 @@ namespace TimecheckDataProcess
                                     intm = DateTime.Parse(intm.ToShortTimeString());
                                     DateTime bkFromTime = DateTime.Parse(strFirstHalfEndTime);
                                     TimeSpan ts3 = intm.Subtract(DateTime.Parse(bkFromTime.ToShortTimeString()));
-                                    if (isSameDate)
+                                    if (isNightShift)
                                     {
                                         // Only times of day are compared here. For a PM in punch
                                         // against an AM first-half end, the difference is
@@ -515,9 +515,9 @@ namespace TimecheckDataProcess
                                             ts3 = intm.Subtract(DateTime.Parse(bkFromTime.ToShortTimeString()));
                                             strAttndCode = (ts3.TotalMinutes > 0 ? "Present" : "Absent");
                                         }
-                                        else if (boolVal)
+                                        else if (isFirstHalfEndNextDay)
                                         {
-                                            // boolVal case: Present when the in punch falls
+                                            // isFirstHalfEndNextDay case: Present when the in punch falls
                                             // between the shift start and the next-day first-half
                                             // end, compared as full dates.
                                             strAttndCode = (DateTime.Parse(strFirstIn) >= shiftStartTime && DateTime.Parse(strFirstIn) <= shiftFirsthalfastTime ? "Present" : "Absent");
@@ -537,7 +537,7 @@ namespace TimecheckDataProcess
                                 }
                                 if (strSecondHalfStartTime != string.Empty)
                                 {
-                                    if (isSameDate)
+                                    if (isNightShift)
                                     {
                                         // On a shift crossing midnight, an AM second-half start is
                                         // taken on the next day. The afternoon is Present when the
@@ -546,23 +546,23 @@ namespace TimecheckDataProcess
                                         // AM the next day give +04:05.
                                         if (strSecondHalfStartTime.Substring(strSecondHalfStartTime.Length - 2, 2) == "AM")
                                         {
-                                            DateTime datCurr1 = Convert.ToDateTime(strLastOut);
-                                            DateTime datd1 = dtCurrDate.AddDays(1);
-                                            TimeSpan ts11 = datCurr1.Subtract(Convert.ToDateTime(datd1.ToString("yyyy-MM-dd") + " " + strSecondHalfStartTime));
-                                            strAttndCode2 = (ts11.TotalMinutes > 0 ? "Present" : "Absent");
+                                            DateTime dtmLastOut = Convert.ToDateTime(strLastOut);
+                                            DateTime dtmNextDate = dtCurrDate.AddDays(1);
+                                            TimeSpan tsAfterSecondHalfStart = dtmLastOut.Subtract(Convert.ToDateTime(dtmNextDate.ToString("yyyy-MM-dd") + " " + strSecondHalfStartTime));
+                                            strAttndCode2 = (tsAfterSecondHalfStart.TotalMinutes > 0 ? "Present" : "Absent");
                                         }
                                         else
                                         {
-                                            DateTime datCurr1 = Convert.ToDateTime(strLastOut);
-                                            TimeSpan ts11 = datCurr1.Subtract(Convert.ToDateTime(dtCurrDate.ToString("yyyy-MM-dd") + " " + strSecondHalfStartTime));
-                                            strAttndCode2 = (ts11.TotalMinutes > 0 ? "Present" : "Absent");
+                                            DateTime dtmLastOut = Convert.ToDateTime(strLastOut);
+                                            TimeSpan tsAfterSecondHalfStart = dtmLastOut.Subtract(Convert.ToDateTime(dtCurrDate.ToString("yyyy-MM-dd") + " " + strSecondHalfStartTime));
+                                            strAttndCode2 = (tsAfterSecondHalfStart.TotalMinutes > 0 ? "Present" : "Absent");
                                         }
                                     }
                                     else
                                     {
-                                        DateTime datCurr1 = Convert.ToDateTime(strLastOut);
-                                        TimeSpan ts11 = datCurr1.Subtract(Convert.ToDateTime(dtCurrDate.ToString("yyyy-MM-dd") + " " + strSecondHalfStartTime));
-                                        strAttndCode2 = (ts11.TotalMinutes > 0 ? "Present" : "Absent");
+                                        DateTime dtmLastOut = Convert.ToDateTime(strLastOut);
+                                        TimeSpan tsAfterSecondHalfStart = dtmLastOut.Subtract(Convert.ToDateTime(dtCurrDate.ToString("yyyy-MM-dd") + " " + strSecondHalfStartTime));
+                                        strAttndCode2 = (tsAfterSecondHalfStart.TotalMinutes > 0 ? "Present" : "Absent");
                                     }
                                 }
                             }
@@ -637,7 +637,7 @@ namespace TimecheckDataProcess
                         }
                         dayofWorkingHrs = tsWorked.TotalMinutes;
 
-                        double strBreakHour = 0;
+                        double dblTotalBreakMins = 0;
                         if (!isstraightShift)
                         {
                             if (blnShiftType)
@@ -648,10 +648,10 @@ namespace TimecheckDataProcess
                                     // 3 are deducted; break 2 is passed empty. This is skipped on
                                     // holidays. A deduction applies only when it does not take
                                     // worked time below zero.
-                                    strBreakHour = CalculateTotalBreakHours(strFromDate1, isSameDate, strBreakFromTime, strBreakToTime, "", "", strBreak3FromTime, strBreak3ToTime);
-                                    if (strBreakHour > 0)
-                                        if (dayofWorkingHrs - strBreakHour >= 0)
-                                            dayofWorkingHrs = dayofWorkingHrs - strBreakHour;
+                                    dblTotalBreakMins = CalculateTotalBreakHours(strFromDate1, isNightShift, strBreakFromTime, strBreakToTime, "", "", strBreak3FromTime, strBreak3ToTime);
+                                    if (dblTotalBreakMins > 0)
+                                        if (dayofWorkingHrs - dblTotalBreakMins >= 0)
+                                            dayofWorkingHrs = dayofWorkingHrs - dblTotalBreakMins;
                                 }
                             }
                             else
@@ -661,11 +661,11 @@ namespace TimecheckDataProcess
                                 OleDbParameter parClkEmpId = new OleDbParameter("@clk_empid", inEmployee_Code_Id);
                                 OleDbParameter parClkDate = new OleDbParameter("@clk_date", strFromDate1);
                                 OleDbParameter[] parameterArray = new OleDbParameter[2] { parClkEmpId, parClkDate };
-                                strBreakHour = objDatafunction.SP_ExecuteWithReturn(parameterArray, "Proc_Ta_TotalBreakHours");
+                                dblTotalBreakMins = objDatafunction.SP_ExecuteWithReturn(parameterArray, "Proc_Ta_TotalBreakHours");
 
-                                if (strBreakHour > 0)
-                                    if (dayofWorkingHrs - strBreakHour >= 0)
-                                        dayofWorkingHrs = dayofWorkingHrs - strBreakHour;
+                                if (dblTotalBreakMins > 0)
+                                    if (dayofWorkingHrs - dblTotalBreakMins >= 0)
+                                        dayofWorkingHrs = dayofWorkingHrs - dblTotalBreakMins;
                             }
                         }
 
@@ -759,7 +759,7 @@ namespace TimecheckDataProcess
                             // shift-based overtime and no early or late flags. Shift_Id is stored
                             // as -1 with NULL shift times.
                             ShiftNo = -1;
-                            flag = "Weekly Off";
+                            strAttendance = "Weekly Off";
 
                             strAttndCode2 = "Weekly Off";
                             strAttndCode = "Weekly Off";
@@ -821,14 +821,14 @@ namespace TimecheckDataProcess
                                 strShftSeq = strShfthrsMins;
                             }
 
-                            // sTm is the expected start and ShiftStartTimeTotHrs the late
+                            // tsShiftStart is the expected start and ShiftStartTimeTotHrs the late
                             // threshold. Late minutes are measured from the expected start, not
                             // from the threshold. With start 09:00 and grace 00:10, an in punch at
                             // 09:08 is not late, while one at 09:25 is 25 minutes late.
-                            TimeSpan sTm = DateTime.Parse(strShftSeq).TimeOfDay;
-                            TimeSpan ShiftStartTimeTotHrs = sTm.Add(DateTime.Parse(strGraceInTime).TimeOfDay);
+                            TimeSpan tsShiftStart = DateTime.Parse(strShftSeq).TimeOfDay;
+                            TimeSpan ShiftStartTimeTotHrs = tsShiftStart.Add(DateTime.Parse(strGraceInTime).TimeOfDay);
                             DateTime shiftSttm;
-                            DateTime ShiftStartTime = DateTime.Parse(strFromDate1 + " " + Convert.ToString(sTm));
+                            DateTime ShiftStartTime = DateTime.Parse(strFromDate1 + " " + Convert.ToString(tsShiftStart));
 
                             // For this package ID a first-session leave puts the late threshold at
                             // midnight of the date.
@@ -841,10 +841,10 @@ namespace TimecheckDataProcess
                             }
                             else if (ShiftStartTimeTotHrs.Days > 0)
                             {
-                                DateTime dt1 = DateTime.Parse(strFromDate1);
-                                dt1 = dt1.AddDays(1);
-                                dt1 = dt1.AddHours(ShiftStartTimeTotHrs.Hours);
-                                shiftSttm = dt1.AddMinutes(ShiftStartTimeTotHrs.Minutes);
+                                DateTime dtmNextDay = DateTime.Parse(strFromDate1);
+                                dtmNextDay = dtmNextDay.AddDays(1);
+                                dtmNextDay = dtmNextDay.AddHours(ShiftStartTimeTotHrs.Hours);
+                                shiftSttm = dtmNextDay.AddMinutes(ShiftStartTimeTotHrs.Minutes);
                             }
                             else
                                 shiftSttm = DateTime.Parse(strFromDate1 + " " + Convert.ToString(ShiftStartTimeTotHrs));
@@ -853,7 +853,7 @@ namespace TimecheckDataProcess
                             // day, so the threshold and the start both move. Convert.ToString uses
                             // the current culture, so this needs "AM" in the default date-time
                             // text.
-                            if (Convert.ToString(shiftSttm).Contains("AM") && isSameDate)
+                            if (Convert.ToString(shiftSttm).Contains("AM") && isNightShift)
                             {
                                 shiftSttm = shiftSttm.AddDays(1);
                                 ShiftStartTime = ShiftStartTime.AddDays(1);
@@ -864,9 +864,9 @@ namespace TimecheckDataProcess
                             {
                                 if (dtDInTime > shiftSttm)
                                 {
-                                    TimeSpan gp = dtDInTime.Subtract(ShiftStartTime);
-                                    intLateIn = gp.TotalMinutes;
-                                    strLateIn = GetTotalHours(gp);
+                                    TimeSpan tsLate = dtDInTime.Subtract(ShiftStartTime);
+                                    intLateIn = tsLate.TotalMinutes;
+                                    strLateIn = GetTotalHours(tsLate);
                                 }
                             }
                             else
@@ -888,7 +888,7 @@ namespace TimecheckDataProcess
                                 // shift takes rows covering the start date. levelId must be
                                 // numeric, because long.Parse throws otherwise and the catch ends
                                 // processing for the row.
-                                if (isSameDate)
+                                if (isNightShift)
                                 {
                                     query = "SELECT T.ClosingTime,T.ShiftId FROM TA_Tbl_TemWeekday T ";
                                     query += " inner join Ta_Tbl_Temporary_WeeklyOff_Levels TL on T.TempWeekday_Id = TL.TempWeekday_Id WHERE (T.TempWeekday_FromDate between '" + shiftStartTime.ToString("yyyy-MM-dd") + "' and '" + shiftEndtime.ToString("yyyy-MM-dd") + "')";
@@ -943,7 +943,7 @@ namespace TimecheckDataProcess
                                                 // An AM closing on a shift crossing midnight falls
                                                 // on the next day. For a 24-hour shift the closing
                                                 // is always placed on the next day.
-                                                if (isSameDate && strHolidayClossTime.Contains("AM"))
+                                                if (isNightShift && strHolidayClossTime.Contains("AM"))
                                                 {
                                                     strTemporaryHolidayClossTime = strFromDate1 + " " + strHolidayClossTime;
                                                     DateTime dateNow = DateTime.Parse(strTemporaryHolidayClossTime);
@@ -1086,7 +1086,7 @@ namespace TimecheckDataProcess
                             // Without a closing time, a night or 24-hour shift ends on the next
                             // day, so the limit and the end both move. When the afternoon code is
                             // "CL" both stay on the processing date.
-                            if ((isSameDate || Is24HrsShift) && strTemporaryHolidayClossTime == string.Empty && strAttndCode2 != "CL")
+                            if ((isNightShift || Is24HrsShift) && strTemporaryHolidayClossTime == string.Empty && strAttndCode2 != "CL")
                             {
                                 earlyOutLimit = earlyOutLimit.AddDays(1);
                                 shiftEndDateTime = shiftEndDateTime.AddDays(1);
@@ -1097,7 +1097,7 @@ namespace TimecheckDataProcess
                                 // closingOnShiftEndDate turns false only when an AM closing time
                                 // lies inside the shift window on a date other than the shift end.
                                 // Then only the limit moves a day and shiftEndDateTime stays.
-                                if ((isSameDate || Is24HrsShift) && strTemporaryHolidayClossTime != string.Empty && strTemporaryHolidayClossTime.Contains("AM") && shiftStartTime <= DateTime.Parse(strTemporaryHolidayClossTime) && shiftEndtime >= DateTime.Parse(strTemporaryHolidayClossTime))
+                                if ((isNightShift || Is24HrsShift) && strTemporaryHolidayClossTime != string.Empty && strTemporaryHolidayClossTime.Contains("AM") && shiftStartTime <= DateTime.Parse(strTemporaryHolidayClossTime) && shiftEndtime >= DateTime.Parse(strTemporaryHolidayClossTime))
                                 {
                                     closingOnShiftEndDate = DateTime.Parse(shiftEndtime.ToString("yyyy-MM-dd")) == DateTime.Parse(DateTime.Parse(strTemporaryHolidayClossTime).ToString("yyyy-MM-dd"));
                                 }
@@ -1106,7 +1106,7 @@ namespace TimecheckDataProcess
                                 {
                                     earlyOutLimit = earlyOutLimit.AddDays(1);
                                 }
-                                else if ((isSameDate || Is24HrsShift) && (strHolidayClossTime == string.Empty || strHolidayClossTime.Contains("AM")) && strAttndCode2 != "CL")
+                                else if ((isNightShift || Is24HrsShift) && (strHolidayClossTime == string.Empty || strHolidayClossTime.Contains("AM")) && strAttndCode2 != "CL")
                                 {
                                     earlyOutLimit = earlyOutLimit.AddDays(1);
                                     shiftEndDateTime = shiftEndDateTime.AddDays(1);
@@ -1178,11 +1178,11 @@ namespace TimecheckDataProcess
                             // date. On a holiday this step and the late-exit measure are skipped.
                             if (autoFlag != "Y")
                             {
-                                int levelId1 = Convert.ToInt32(GetLevelId(inEmployee_Code_Id, dtCurrDate.ToString("yyyy-MM-dd")));
+                                int intLevelId = Convert.ToInt32(GetLevelId(inEmployee_Code_Id, dtCurrDate.ToString("yyyy-MM-dd")));
 
                                 try
                                 {
-                                    dtTime = OverTimeStatus(levelId1);
+                                    dtTime = OverTimeStatus(intLevelId);
                                     if (dtTime.Rows.Count > 0)
                                     {
                                         if (inOT_Eligible == "True" || InCompoffEligible == "True")
@@ -1200,7 +1200,7 @@ namespace TimecheckDataProcess
 
                                             if (Convert.ToString(dtTime.Rows[0]["BeforeShiftTime"]) != "True")
                                             {
-                                                if (dtDInTime < DateTime.Parse(strFromDate1 + " " + Convert.ToString(sTm)))
+                                                if (dtDInTime < DateTime.Parse(strFromDate1 + " " + Convert.ToString(tsShiftStart)))
                                                 {
                                                     // Early entry is a time-of-day difference, so the
                                                     // date of the in punch does not matter. Example:
@@ -1480,15 +1480,15 @@ namespace TimecheckDataProcess
 
                             // Break and lunch minutes are written as "HH:MM" with two-digit parts.
                             // Example: 75 gives "01:15" and 5 gives "00:05".
-                            if (strBreakHour >= 60)
+                            if (dblTotalBreakMins >= 60)
                             {
-                                breakHH = Convert.ToInt32(strBreakHour / 60).ToString().Length > 1 ? Convert.ToInt32(strBreakHour / 60).ToString() : "0" + Convert.ToString(Math.Floor(strBreakHour / 60));
-                                breakMM = Convert.ToInt32(strBreakHour % 60).ToString().Length > 1 ? Convert.ToInt32(strBreakHour % 60).ToString() : "0" + Convert.ToString(strBreakHour % 60);
+                                breakHH = Convert.ToInt32(dblTotalBreakMins / 60).ToString().Length > 1 ? Convert.ToInt32(dblTotalBreakMins / 60).ToString() : "0" + Convert.ToString(Math.Floor(dblTotalBreakMins / 60));
+                                breakMM = Convert.ToInt32(dblTotalBreakMins % 60).ToString().Length > 1 ? Convert.ToInt32(dblTotalBreakMins % 60).ToString() : "0" + Convert.ToString(dblTotalBreakMins % 60);
                             }
                             else
                             {
                                 breakHH = "00";
-                                breakMM = Convert.ToInt32(strBreakHour % 60).ToString().Length > 1 ? Convert.ToInt32(strBreakHour % 60).ToString() : "0" + Convert.ToString(strBreakHour % 60);
+                                breakMM = Convert.ToInt32(dblTotalBreakMins % 60).ToString().Length > 1 ? Convert.ToInt32(dblTotalBreakMins % 60).ToString() : "0" + Convert.ToString(dblTotalBreakMins % 60);
                             }
 
                             if (strLunchHour >= 60)
@@ -1572,7 +1572,7 @@ namespace TimecheckDataProcess
                             strQuery += "BreakHrs =N'" + breakHH + ":" + breakMM + "',";
                             strQuery += "LunchHrs =N'" + lunchHH + ":" + lunchMM + "',";
                             strQuery += "HoursWorkInMins=N'" + (dayofWorkingHrs > 0 ? dayofWorkingHrs : 0) + "',";
-                            strQuery += "BreakHrsInMins=N'" + (strBreakHour > 0 ? strBreakHour : 0) + "',";
+                            strQuery += "BreakHrsInMins=N'" + (dblTotalBreakMins > 0 ? dblTotalBreakMins : 0) + "',";
                             strQuery += "LunchHrsInMins=N'" + (strLunchHour > 0 ? strLunchHour : 0) + "',";
                             strQuery += "YearSettingId=N'" + YearsettingsID + "',";
                             strQuery += " Indate=N'" + strInDate + "' , Outdate=N'" + strOutDate + "',";
@@ -1770,7 +1770,7 @@ namespace TimecheckDataProcess
                         {
                             // Only one punch: no worked, break or lunch time is worked out. Those
                             // columns are set to zero and HrsWork to NULL.
-                            bool isSameDate = false;
+                            bool isNightShift = false;
                             DateTime shiftStartTime = new DateTime();
                             DateTime shiftEndtime = new DateTime();
                             string shifttimes = string.Empty;
@@ -1785,7 +1785,7 @@ namespace TimecheckDataProcess
 
                                 if (shifttimes.Substring(9, 2) == "PM" && shifttime.Substring(9, 2) == "AM")
                                 {
-                                    isSameDate = true;
+                                    isNightShift = true;
                                 }
 
                                 // Late-in is worked out only when the in punch exists and the out
@@ -1833,7 +1833,7 @@ namespace TimecheckDataProcess
                                 strUpdateQuery += " ,Outpunch='" + strOutpunchType + "'";
                             }
 
-                            bool boolVal = false;
+                            bool isFirstHalfEndNextDay = false;
                             DateTime shiftFirsthalfastTime = DateTime.Parse(strFromDate1 + " " + strFirstHalfEndTime);
                             DateTime shiftStartDT = DateTime.Parse(strFromDate1 + " " + strShfthrsMins);
                             string strShiftStartTT = shiftStartDT.ToString("hh:mm:ss tt");
@@ -1842,7 +1842,7 @@ namespace TimecheckDataProcess
                             // marks the row.
                             if (strShiftStartTT.Substring(strShiftStartTT.Length - 2, 2) == "PM" && strFirstHalfEndTime.Substring(strFirstHalfEndTime.Length - 2, 2) == "AM")
                             {
-                                boolVal = true;
+                                isFirstHalfEndNextDay = true;
                                 shiftFirsthalfastTime = shiftFirsthalfastTime.AddDays(1);
                             }
 
@@ -1861,7 +1861,7 @@ namespace TimecheckDataProcess
                                             intm = DateTime.Parse(intm.ToShortTimeString());
                                             DateTime bkFromTime = DateTime.Parse(strFirstHalfEndTime);
                                             TimeSpan ts3 = intm.Subtract(DateTime.Parse(bkFromTime.ToShortTimeString()));
-                                            if (isSameDate)
+                                            if (isNightShift)
                                             {
                                                 if (strFirstIn.Substring(strFirstIn.Length - 2, 2) == "PM" && strFirstHalfEndTime.Substring(strFirstHalfEndTime.Length - 2, 2) == "AM")
                                                 {
@@ -1872,7 +1872,7 @@ namespace TimecheckDataProcess
                                                     ts3 = intm.Subtract(DateTime.Parse(bkFromTime.ToShortTimeString()));
                                                     strAttndCode = (ts3.TotalMinutes > 0 ? "Present" : "Absent");
                                                 }
-                                                else if (boolVal)
+                                                else if (isFirstHalfEndNextDay)
                                                 {
                                                     strAttndCode = (DateTime.Parse(strFirstIn) >= shiftStartDT && DateTime.Parse(strFirstIn) <= shiftFirsthalfastTime ? "Present" : "Absent");
                                                 }
@@ -1890,27 +1890,27 @@ namespace TimecheckDataProcess
 
                                     if (strPunchOutTime != string.Empty && strSecondHalfStartTime != string.Empty)
                                     {
-                                        if (isSameDate)
+                                        if (isNightShift)
                                         {
                                             if (strSecondHalfStartTime.Substring(strSecondHalfStartTime.Length - 2, 2) == "AM")
                                             {
-                                                DateTime datCurr1 = Convert.ToDateTime(strLastOut);
-                                                DateTime datd1 = dtCurrDate.AddDays(1);
-                                                TimeSpan ts11 = datCurr1.Subtract(Convert.ToDateTime(datd1.ToString("yyyy-MM-dd") + " " + strSecondHalfStartTime));
-                                                strAttndCode2 = (ts11.TotalMinutes > 0 ? "Present" : "Absent");
+                                                DateTime dtmLastOut = Convert.ToDateTime(strLastOut);
+                                                DateTime dtmNextDate = dtCurrDate.AddDays(1);
+                                                TimeSpan tsAfterSecondHalfStart = dtmLastOut.Subtract(Convert.ToDateTime(dtmNextDate.ToString("yyyy-MM-dd") + " " + strSecondHalfStartTime));
+                                                strAttndCode2 = (tsAfterSecondHalfStart.TotalMinutes > 0 ? "Present" : "Absent");
                                             }
                                             else
                                             {
-                                                DateTime datCurr1 = Convert.ToDateTime(strLastOut);
-                                                TimeSpan ts11 = datCurr1.Subtract(Convert.ToDateTime(dtCurrDate.ToString("yyyy-MM-dd") + " " + strSecondHalfStartTime));
-                                                strAttndCode2 = (ts11.TotalMinutes > 0 ? "Present" : "Absent");
+                                                DateTime dtmLastOut = Convert.ToDateTime(strLastOut);
+                                                TimeSpan tsAfterSecondHalfStart = dtmLastOut.Subtract(Convert.ToDateTime(dtCurrDate.ToString("yyyy-MM-dd") + " " + strSecondHalfStartTime));
+                                                strAttndCode2 = (tsAfterSecondHalfStart.TotalMinutes > 0 ? "Present" : "Absent");
                                             }
                                         }
                                         else
                                         {
-                                            DateTime datCurr1 = Convert.ToDateTime(strLastOut);
-                                            TimeSpan ts11 = datCurr1.Subtract(Convert.ToDateTime(dtCurrDate.ToString("yyyy-MM-dd") + " " + strSecondHalfStartTime));
-                                            strAttndCode2 = (ts11.TotalMinutes > 0 ? "Present" : "Absent");
+                                            DateTime dtmLastOut = Convert.ToDateTime(strLastOut);
+                                            TimeSpan tsAfterSecondHalfStart = dtmLastOut.Subtract(Convert.ToDateTime(dtCurrDate.ToString("yyyy-MM-dd") + " " + strSecondHalfStartTime));
+                                            strAttndCode2 = (tsAfterSecondHalfStart.TotalMinutes > 0 ? "Present" : "Absent");
                                         }
                                     }
                                 }
@@ -1919,7 +1919,7 @@ namespace TimecheckDataProcess
                             {
                                 strAttndCode = "Weekly Off";
                                 strAttndCode2 = "Weekly Off";
-                                flag = "Weekly Off";
+                                strAttendance = "Weekly Off";
                             }
 
                             // A holiday wins over the weekly-off and punch results.
@@ -1927,7 +1927,7 @@ namespace TimecheckDataProcess
                             {
                                 strAttndCode = "Holiday";
                                 strAttndCode2 = "Holiday";
-                                flag = "Holiday";
+                                strAttendance = "Holiday";
                             }
 
                             // Leave is applied after the punch rules, so a half-day leave replaces
@@ -1961,7 +1961,7 @@ namespace TimecheckDataProcess
                                                             totalDays = 0.5;
                                                             break;
                                                     }
-                                                    flag = strLeaveType;
+                                                    strAttendance = strLeaveType;
                                                 }
                                             }
                                             else
@@ -1970,13 +1970,13 @@ namespace TimecheckDataProcess
                                                 {
                                                     totalDays = 1;
                                                 }
-                                                flag = Convert.ToString(dtLeaveTime.Rows[0]["Type"]);
+                                                strAttendance = Convert.ToString(dtLeaveTime.Rows[0]["Type"]);
                                             }
                                         }
                                     }
                                     else
                                     {
-                                        flag = strLeaveCategory;
+                                        strAttendance = strLeaveCategory;
                                         switch (strLeaveDay)
                                         {
                                             case "Full Day":
@@ -2072,14 +2072,14 @@ namespace TimecheckDataProcess
                                                                     totalDays = 0.5;
                                                                     break;
                                                             }
-                                                            flag = strLeaveType;
+                                                            strAttendance = strLeaveType;
                                                         }
                                                     }
                                                 }
                                             }
                                             else
                                             {
-                                                flag = strLeaveCategory;
+                                                strAttendance = strLeaveCategory;
                                                 switch (strLeaveDay)
                                                 {
                                                     case "Full Day":
@@ -2097,7 +2097,7 @@ namespace TimecheckDataProcess
                                             }
                                         }
 
-                                        strUpdateQuery += ",Attendance =N'" + flag.Replace("'", "''") + "',LeaveCode = N'" + strLeaveCode.Replace("'", "''") +
+                                        strUpdateQuery += ",Attendance =N'" + strAttendance.Replace("'", "''") + "',LeaveCode = N'" + strLeaveCode.Replace("'", "''") +
                                                           "',Status = NULL  , FNAttendanceCode= N'" + strAttndCode.Replace("'", "''") + "' ,ANAttendanceCode=N'" + strAttndCode2.Replace("'", "''") + "'";
                                         ResetBonusLeave(inEmployee_Code_Id, dtCurrDate);
                                     }
