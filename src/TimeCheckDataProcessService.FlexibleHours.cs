@@ -476,8 +476,8 @@ namespace TimecheckDataProcess
                             {
                                 //Present or Absent
                                 DataTable dtPermission = new DataTable();
-                                TimeSpan t_sp = new TimeSpan();
-                                string strpTimeSpan = "00:00";
+                                TimeSpan tsPermission = new TimeSpan();
+                                string strPermissionSpan = "00:00";
                                 try
                                 {
                                     dtPermission = CheckPermissionAppliedorNot(inEmployee_Code_Id, dtmCurrentDate);
@@ -487,8 +487,8 @@ namespace TimecheckDataProcess
                                     {
                                         dtmshiftPerFromTime = DateTime.Parse(Convert.ToString(dtPermission.Rows[0]["Permission_FromTime"]));
                                         dtmshiftPerToTime = DateTime.Parse(Convert.ToString(dtPermission.Rows[0]["Permission_ToTime"]));
-                                        t_sp = dtmshiftPerToTime.Subtract(dtmshiftPerFromTime);
-                                        strpTimeSpan = t_sp.ToString();
+                                        tsPermission = dtmshiftPerToTime.Subtract(dtmshiftPerFromTime);
+                                        strPermissionSpan = tsPermission.ToString();
 
                                     }
                                 }
@@ -537,33 +537,33 @@ namespace TimecheckDataProcess
                                 {
                                     strComparingPerTime = strShift_BeginTime;
                                 }
-                                TimeSpan t_sp1 = default(TimeSpan);
-                                TimeSpan t_spGrace = default(TimeSpan);
-                                DateTime dt_sp1 = default(DateTime);
-                                DateTime dt1_sp1 = default(DateTime);
+                                TimeSpan tsShiftBegin = default(TimeSpan);
+                                TimeSpan tsShiftBeginWithGrace = default(TimeSpan);
+                                DateTime dtmComparingPerTime = default(DateTime);
+                                DateTime dtmGraceTimeIn = default(DateTime);
                                 DateTime dteShiftBeginTime = default(DateTime);
                                 DateTime dtPunchBeginTime = default(DateTime);
                                 TimeSpan tsDifference = default(TimeSpan);
 
-                                dt_sp1 = DateTime.Parse(strComparingPerTime);
-                                t_sp1 = dt_sp1.TimeOfDay;
+                                dtmComparingPerTime = DateTime.Parse(strComparingPerTime);
+                                tsShiftBegin = dtmComparingPerTime.TimeOfDay;
 
-                                dt1_sp1 = DateTime.Parse(strGraceTimeIn);
+                                dtmGraceTimeIn = DateTime.Parse(strGraceTimeIn);
                                 // The grace period widens the threshold but not the baseline. With
                                 // a 09:00 start and a 00:10 grace, a punch at 09:08 is not late. A
                                 // punch at 09:15 counts 15 minutes late, measured from 09:00
                                 // rather than 09:10.
-                                t_spGrace = t_sp1.Add(dt1_sp1.TimeOfDay);
+                                tsShiftBeginWithGrace = tsShiftBegin.Add(dtmGraceTimeIn.TimeOfDay);
 
                                 // dtPunchBeginTime is the un-graced start. It is reused below to
                                 // measure early-arrival minutes removed from OT.
-                                dtPunchBeginTime = DateTime.Parse(strHoliday + " " + t_sp1.ToString());
-                                dteShiftBeginTime = DateTime.Parse(strHoliday + " " + t_spGrace.ToString());
+                                dtPunchBeginTime = DateTime.Parse(strHoliday + " " + tsShiftBegin.ToString());
+                                dteShiftBeginTime = DateTime.Parse(strHoliday + " " + tsShiftBeginWithGrace.ToString());
 
                                 // TimeSpan.ToString gives "hh:mm:ss", so the first five characters
                                 // drop the seconds before comparison.
-                                DateTime dt_sp = DateTime.Parse(In_Time_Span.ToString().Substring(0, 5));
-                                In_Time_Span = dt_sp.TimeOfDay;
+                                DateTime dtmInTime = DateTime.Parse(In_Time_Span.ToString().Substring(0, 5));
+                                In_Time_Span = dtmInTime.TimeOfDay;
                                 //Late-In Hours Logic
                                 if ((strPunchTypes != "Y") && (strLeaveDay != "Full Day") && lateEntryCalc == 1)
                                 {
@@ -767,8 +767,6 @@ namespace TimecheckDataProcess
                                         }
                                     }
                                 }
-                                TimeSpan t_sp2 = default(TimeSpan);
-
                                 DateTime dtm_out = DateTime.Parse(strHoursToCompare);
 
                                 DateTime dteShiftBeginTimeout = default(DateTime);
@@ -780,12 +778,11 @@ namespace TimecheckDataProcess
                                     strGraceTimeOut = dtShiftData.Rows[0]["Shift_GraceOutTime"].ToString();
                                 }
                                 DateTime dtEndOut = DateTime.Parse(dtShiftData.Rows[0]["Shift_EndTime"].ToString());
-                                t_sp2 = dtEndOut.TimeOfDay;
-                                DateTime dt_sp3 = DateTime.Parse(strHoliday + " " + strGraceTimeOut);
+                                DateTime dtmGraceTimeOut = DateTime.Parse(strHoliday + " " + strGraceTimeOut);
                                 // The early-out threshold is the compare time minus the grace out.
                                 // With an 18:00 end and a 00:15 grace, leaving before 17:45 is
                                 // early. Leaving at 17:30 counts 30 minutes, measured from 18:00.
-                                dteShiftBeginTimeout = dtPunchBeginTimeout.Subtract(dt_sp3.TimeOfDay);
+                                dteShiftBeginTimeout = dtPunchBeginTimeout.Subtract(dtmGraceTimeOut.TimeOfDay);
                                 // For night shifts, both the threshold and the baseline move to
                                 // the next day, matching the out punch, which falls after
                                 // midnight.
@@ -874,12 +871,12 @@ namespace TimecheckDataProcess
                                 //To find the Extra hrs to be displayed
                                 if (dtOutTimePunch > dtPunchBeginTimeout)
                                 {
-                                    TimeSpan t_spans = default(TimeSpan);
+                                    TimeSpan tsLateExit = default(TimeSpan);
                                     if (strPunchTypes != "Y")
                                     {
-                                        t_spans = dtOutTimePunch.Subtract(dtPunchBeginTimeout);
-                                        dblLateExitMins = double.Parse(t_spans.TotalMinutes.ToString());
-                                        strLateExitHours = GetTotalHours(t_spans);
+                                        tsLateExit = dtOutTimePunch.Subtract(dtPunchBeginTimeout);
+                                        dblLateExitMins = double.Parse(tsLateExit.TotalMinutes.ToString());
+                                        strLateExitHours = GetTotalHours(tsLateExit);
                                     }
                                 }
 
@@ -904,9 +901,9 @@ namespace TimecheckDataProcess
                                 // half lengths, the leave session and the permission minutes. The
                                 // present/absent decision below depends on this value.
                                 shiftSupposedTime = CalculateSupposedToWorkHours(dtShiftWorkingHours.TimeOfDay, firstHalfMinutes, secondHalfMinutes, strLeaveDay, intNoOfHours);
-                                if (strpTimeSpan != string.Empty && strpTimeSpan != "00:00")
+                                if (strPermissionSpan != string.Empty && strPermissionSpan != "00:00")
                                 {
-                                    DateTime dtmpermissionTime = DateTime.Parse(strpTimeSpan);
+                                    DateTime dtmpermissionTime = DateTime.Parse(strPermissionSpan);
                                     dblPermissionMins = dtmpermissionTime.TimeOfDay.TotalMinutes;
                                 }
                                 if (dblPhyHrsWork < 0)
@@ -948,8 +945,8 @@ namespace TimecheckDataProcess
                                                     {
                                                         if (dtOutTimePunch > dtPunchBeginTimeout)
                                                         {
-                                                            TimeSpan t_spans = dtOutTimePunch.Subtract(dtPunchBeginTimeout);
-                                                            double _dblAfterShiftExitMins = double.Parse(t_spans.TotalMinutes.ToString());
+                                                            TimeSpan tsLateExit = dtOutTimePunch.Subtract(dtPunchBeginTimeout);
+                                                            double _dblAfterShiftExitMins = double.Parse(tsLateExit.TotalMinutes.ToString());
                                                             otHrs = otHrs - _dblAfterShiftExitMins;
                                                         }
                                                     }
@@ -1125,28 +1122,28 @@ namespace TimecheckDataProcess
                         {
                             strHoursWorked = ConvertMinutesToHoursMins(dblPhyHrsWork);
                         }
-                        TimeSpan t_sps = default(TimeSpan);
-                        TimeSpan t1_sps = default(TimeSpan);
-                        TimeSpan t2_sps = default(TimeSpan);
+                        TimeSpan tsHoursWorked = default(TimeSpan);
+                        TimeSpan tsShiftWorkingHours = default(TimeSpan);
+                        TimeSpan tsExtraHours = default(TimeSpan);
                         double extraworkHours = 0;
-                        t_sps = TimeSpan.FromMinutes(ConvertHoursMinsToMinutes(strHoursWorked));
+                        tsHoursWorked = TimeSpan.FromMinutes(ConvertHoursMinsToMinutes(strHoursWorked));
                         if (intShiftId != -1 && strPunchTypes != "Y")
                         {
-                            t1_sps = dtShiftWorkingHours.TimeOfDay;
+                            tsShiftWorkingHours = dtShiftWorkingHours.TimeOfDay;
                             // Extra hours are the worked time beyond the shift hours. They are
                             // counted only on a shift day that is not a holiday.
-                            if (t_sps > t1_sps)
+                            if (tsHoursWorked > tsShiftWorkingHours)
                             {
-                                t2_sps = t_sps - t1_sps;
-                                strExtraHrs = GetTotalHours(t2_sps);
+                                tsExtraHours = tsHoursWorked - tsShiftWorkingHours;
+                                strExtraHrs = GetTotalHours(tsExtraHours);
                                 extraworkHours = ConvertHoursMinsToMinutes(strExtraHrs);
                             }
                         }
                         else
                         {
                             // On a holiday or weekly off, all worked time counts as extra.
-                            t2_sps = t_sps;
-                            strExtraHrs = GetTotalHours(t2_sps);
+                            tsExtraHours = tsHoursWorked;
+                            strExtraHrs = GetTotalHours(tsExtraHours);
                             extraworkHours = ConvertHoursMinsToMinutes(strExtraHrs);
                         }
 
@@ -1341,7 +1338,7 @@ namespace TimecheckDataProcess
                             // applies the shift start, the grace period and the second-half start.
                             if (blnInTime == true && blnOutTime == false)
                             {
-                                TimeSpan t_sp1 = default(TimeSpan);
+                                TimeSpan tsLateIn = default(TimeSpan);
                                 if (strinTimeString == "")
                                 {
                                     strinTimeString = inInTime;
@@ -1349,10 +1346,10 @@ namespace TimecheckDataProcess
 
                                 if (lateEntryCalc == 1)
                                 {
-                                    t_sp1 = CalculateLateEntry(inEmployee_Code_Id, dtmCurrentDate, strShift_BeginTime, strGraceTimeIn,
+                                    tsLateIn = CalculateLateEntry(inEmployee_Code_Id, dtmCurrentDate, strShift_BeginTime, strGraceTimeIn,
                                             strSecondHalfStart, In_Time_Span, dtInTimePunch, strHoliday);
-                                    dblLateInMins = double.Parse(t_sp1.TotalMinutes.ToString()); // For calculating difference Hours
-                                    strLateIn = GetTotalHours(t_sp1);
+                                    dblLateInMins = double.Parse(tsLateIn.TotalMinutes.ToString()); // For calculating difference Hours
+                                    strLateIn = GetTotalHours(tsLateIn);
                                 }
                                 else
                                 {
