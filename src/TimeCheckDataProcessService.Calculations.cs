@@ -197,13 +197,13 @@ namespace TimecheckDataProcess
                 bool is24HrsShift = false;
 
                 DataTable dtRosterDetails = new DataTable();
-                string statr_time = string.Empty;
+                string start_time = string.Empty;
                 string end_time = string.Empty;
-                string first_break_statr_time = "00:00";
+                string first_break_start_time = "00:00";
                 string first_break_endtime = "00:00";
-                string second_break_statr_time = "00:00";
+                string second_break_start_time = "00:00";
                 string second_break_endtime = "00:00";
-                string third_break_statr_time = "00:00";
+                string third_break_start_time = "00:00";
                 string third_break_endtime = "00:00";
 
                 // The shift found here may come from an earlier date; its break times are applied
@@ -214,7 +214,7 @@ namespace TimecheckDataProcess
                 {
                     if (dtRosterDetails.Rows[0]["Shift_StartTime"] != System.DBNull.Value && Convert.ToString(dtRosterDetails.Rows[0]["Shift_StartTime"]) != string.Empty)
                     {
-                        statr_time = Convert.ToString(dtRosterDetails.Rows[0]["Shift_StartTime"]);
+                        start_time = Convert.ToString(dtRosterDetails.Rows[0]["Shift_StartTime"]);
                     }
                     if (dtRosterDetails.Rows[0]["Shift_EndTime"] != System.DBNull.Value && Convert.ToString(dtRosterDetails.Rows[0]["Shift_EndTime"]) != string.Empty)
                     {
@@ -222,7 +222,7 @@ namespace TimecheckDataProcess
                     }
                     if (dtRosterDetails.Rows[0]["Shift_BreakStartTime1"] != System.DBNull.Value && Convert.ToString(dtRosterDetails.Rows[0]["Shift_BreakStartTime1"]) != string.Empty)
                     {
-                        first_break_statr_time = Convert.ToString(dtRosterDetails.Rows[0]["Shift_BreakStartTime1"]);
+                        first_break_start_time = Convert.ToString(dtRosterDetails.Rows[0]["Shift_BreakStartTime1"]);
                     }
                     if (dtRosterDetails.Rows[0]["Shift_BreakEndTime1"] != System.DBNull.Value && Convert.ToString(dtRosterDetails.Rows[0]["Shift_BreakEndTime1"]) != string.Empty)
                     {
@@ -230,7 +230,7 @@ namespace TimecheckDataProcess
                     }
                     if (dtRosterDetails.Rows[0]["Shift_BreakStartTime2"] != System.DBNull.Value && Convert.ToString(dtRosterDetails.Rows[0]["Shift_BreakStartTime2"]) != string.Empty)
                     {
-                        second_break_statr_time = Convert.ToString(dtRosterDetails.Rows[0]["Shift_BreakStartTime2"]);
+                        second_break_start_time = Convert.ToString(dtRosterDetails.Rows[0]["Shift_BreakStartTime2"]);
                     }
                     if (dtRosterDetails.Rows[0]["Shift_BreakEndTime2"] != System.DBNull.Value && Convert.ToString(dtRosterDetails.Rows[0]["Shift_BreakEndTime2"]) != string.Empty)
                     {
@@ -238,7 +238,7 @@ namespace TimecheckDataProcess
                     }
                     if (dtRosterDetails.Rows[0]["Shift_BreakStartTime3"] != System.DBNull.Value && Convert.ToString(dtRosterDetails.Rows[0]["Shift_BreakStartTime3"]) != string.Empty)
                     {
-                        third_break_statr_time = Convert.ToString(dtRosterDetails.Rows[0]["Shift_BreakStartTime3"]);
+                        third_break_start_time = Convert.ToString(dtRosterDetails.Rows[0]["Shift_BreakStartTime3"]);
                     }
                     if (dtRosterDetails.Rows[0]["Shift_BreakEndTime3"] != System.DBNull.Value && Convert.ToString(dtRosterDetails.Rows[0]["Shift_BreakEndTime3"]) != string.Empty)
                     {
@@ -251,16 +251,16 @@ namespace TimecheckDataProcess
                 }
                 bool IsPMAM = false;
 
-                DateTime shartDateTime = new DateTime();
+                DateTime startDateTime = new DateTime();
                 DateTime endDateTime = new DateTime();
 
-                string shart_date_time = inClk_Date + " " + statr_time;
+                string start_date_time = inClk_Date + " " + start_time;
                 // An empty start or end time leaves only the date, which parses as midnight.
-                shartDateTime = DateTime.Parse(shart_date_time);
+                startDateTime = DateTime.Parse(start_date_time);
 
                 string end_date_time = inClk_Date + " " + end_time;
                 endDateTime = DateTime.Parse(end_date_time);
-                string s_str_AMPMFlag_shiftsetting = shartDateTime.ToString("hh:mm:ss tt");
+                string s_str_AMPMFlag_shiftsetting = startDateTime.ToString("hh:mm:ss tt");
                 string s_str_AMPMFlag_shiftendsetting = endDateTime.ToString("hh:mm:ss tt");
 
                 // The "hh:mm:ss tt" pattern puts the AM/PM designator at index 9, so a start in PM
@@ -278,8 +278,8 @@ namespace TimecheckDataProcess
                     endDateTime = endDateTime.AddDays(1);
                 }
 
-                breakmins = CalculateTotalBreakHours(inClk_Date, IsPMAM, first_break_statr_time,
-                    first_break_endtime, second_break_statr_time, second_break_endtime, third_break_statr_time, third_break_endtime);
+                breakmins = CalculateTotalBreakHours(inClk_Date, IsPMAM, first_break_start_time,
+                    first_break_endtime, second_break_start_time, second_break_endtime, third_break_start_time, third_break_endtime);
 
             }
             catch (Exception ex)
@@ -296,10 +296,10 @@ namespace TimecheckDataProcess
             double dBreakMins = 0;
             try
             {
-                TimeSpan tsFirtBreakDiff;
+                TimeSpan tsFirstBreakDiff;
                 TimeSpan tsSecondBreakDiff;
                 TimeSpan tsThirdBreakDiff;
-                tsFirtBreakDiff = new TimeSpan();
+                tsFirstBreakDiff = new TimeSpan();
                 tsSecondBreakDiff = new TimeSpan();
                 tsThirdBreakDiff = new TimeSpan();
                 // A break is skipped when either end is empty or "00:00", which is the default the
@@ -329,8 +329,8 @@ namespace TimecheckDataProcess
                     // On a PM-to-AM shift, a break whose start or end is in AM is pushed to the
                     // next day, so a break of 11:30 PM to 12:30 AM counts as 60 minutes instead of
                     // -1380.
-                    tsFirtBreakDiff = dtmFBEndTime.Subtract(dtmFBStartTime);
-                    dBreakMins += tsFirtBreakDiff.TotalMinutes;
+                    tsFirstBreakDiff = dtmFBEndTime.Subtract(dtmFBStartTime);
+                    dBreakMins += tsFirstBreakDiff.TotalMinutes;
                 }
                 if (inSecondBreakStartTime != "" && inSecondBreakEndTime != "" && inSecondBreakStartTime != "00:00" && inSecondBreakEndTime != "00:00")
                 {
@@ -528,7 +528,7 @@ namespace TimecheckDataProcess
             }
             return onDutyMins;
         }
-        public double CalculateSupposedToWorkHours(TimeSpan ShiftWorkHrs, double inFirstHalfMins, double inSecondHalfMins, string LeaveDay, double permissionMints)
+        public double CalculateSupposedToWorkHours(TimeSpan ShiftWorkHrs, double inFirstHalfMins, double inSecondHalfMins, string LeaveDay, double permissionMins)
         {
             double dSupposedToWorkMins = 0;
 
@@ -553,7 +553,7 @@ namespace TimecheckDataProcess
             }
             // Permission minutes are subtracted after the leave session is applied, so a full-day
             // leave with permission gives a negative result.
-            return dSupposedToWorkMins - permissionMints;
+            return dSupposedToWorkMins - permissionMins;
         }
         public TimeSpan CalculateLateEntry(string inEmployeeCodeId, DateTime dtmDate, string inActualShfInTime, string inShftGraceInTime,
             string inSecondHalfStartTime, TimeSpan tsFirstInTime, DateTime dtmFirstInDateTime, string strDate)
