@@ -582,7 +582,7 @@ namespace TimecheckDataProcess
                         double holOTMins = 0;
                         double dayOfot = 0;
                         double nrmlot = 0;
-                        double strLunchHour = 0;
+                        double dblLunchMins = 0;
                         TimeSpan tsLateExitOT = new TimeSpan();
                         TimeSpan tsEarlyEntryOT = new TimeSpan();
                         TimeSpan maxOTTime = new TimeSpan();
@@ -689,13 +689,13 @@ namespace TimecheckDataProcess
 
                                 OleDbParameter[] parameterArray = new OleDbParameter[5] { parEmpCodeId, parDate, parShifId, parLvlId, parAddWeekOff };
 
-                                strLunchHour = objDatafunction.SP_ExecuteWithReturn(parameterArray, "Proc_Ta_ToGetLunchHours");
+                                dblLunchMins = objDatafunction.SP_ExecuteWithReturn(parameterArray, "Proc_Ta_ToGetLunchHours");
 
-                                if (strLunchHour > 0)
+                                if (dblLunchMins > 0)
                                 {
-                                    if (dayofWorkingHrs - strLunchHour >= 0)
+                                    if (dayofWorkingHrs - dblLunchMins >= 0)
                                     {
-                                        dayofWorkingHrs = dayofWorkingHrs - strLunchHour;
+                                        dayofWorkingHrs = dayofWorkingHrs - dblLunchMins;
                                     }
                                 }
                             }
@@ -832,10 +832,10 @@ namespace TimecheckDataProcess
 
                             // For this package ID a first-session leave puts the late threshold at
                             // midnight of the date.
-                            if (strPackageID != null && strPackageID.Length > 0 && Convert.ToString(strPackageID[0]) == "155")
+                            if (strPackageID != null && strPackageID.Length > 0 && strPackageID[0] == "155")
                             {
                                 if (strLeaveDay == "First Session")
-                                    shiftSttm = DateTime.Parse(strFromDate1 + " " + Convert.ToString("00:00"));
+                                    shiftSttm = DateTime.Parse(strFromDate1 + " 00:00");
                                 else
                                     shiftSttm = DateTime.Parse(strFromDate1 + " " + Convert.ToString(ShiftStartTimeTotHrs));
                             }
@@ -1491,15 +1491,15 @@ namespace TimecheckDataProcess
                                 breakMM = Convert.ToInt32(dblTotalBreakMins % 60).ToString().Length > 1 ? Convert.ToInt32(dblTotalBreakMins % 60).ToString() : "0" + Convert.ToString(dblTotalBreakMins % 60);
                             }
 
-                            if (strLunchHour >= 60)
+                            if (dblLunchMins >= 60)
                             {
-                                lunchHH = Convert.ToInt32(strLunchHour / 60).ToString().Length > 1 ? Convert.ToInt32(strLunchHour / 60).ToString() : "0" + Convert.ToString(Math.Floor(strLunchHour / 60));
-                                lunchMM = Convert.ToInt32(strLunchHour % 60).ToString().Length > 1 ? Convert.ToInt32(strLunchHour % 60).ToString() : "0" + Convert.ToString(strLunchHour % 60);
+                                lunchHH = Convert.ToInt32(dblLunchMins / 60).ToString().Length > 1 ? Convert.ToInt32(dblLunchMins / 60).ToString() : "0" + Convert.ToString(Math.Floor(dblLunchMins / 60));
+                                lunchMM = Convert.ToInt32(dblLunchMins % 60).ToString().Length > 1 ? Convert.ToInt32(dblLunchMins % 60).ToString() : "0" + Convert.ToString(dblLunchMins % 60);
                             }
                             else
                             {
                                 lunchHH = "00";
-                                lunchMM = Convert.ToInt32(strLunchHour % 60).ToString().Length > 1 ? Convert.ToInt32(strLunchHour % 60).ToString() : "0" + Convert.ToString(strLunchHour % 60);
+                                lunchMM = Convert.ToInt32(dblLunchMins % 60).ToString().Length > 1 ? Convert.ToInt32(dblLunchMins % 60).ToString() : "0" + Convert.ToString(dblLunchMins % 60);
                             }
 
                             TimeSpan tsEarlyIn = new TimeSpan();
@@ -1573,7 +1573,7 @@ namespace TimecheckDataProcess
                             strQuery += "LunchHrs =N'" + lunchHH + ":" + lunchMM + "',";
                             strQuery += "HoursWorkInMins=N'" + (dayofWorkingHrs > 0 ? dayofWorkingHrs : 0) + "',";
                             strQuery += "BreakHrsInMins=N'" + (dblTotalBreakMins > 0 ? dblTotalBreakMins : 0) + "',";
-                            strQuery += "LunchHrsInMins=N'" + (strLunchHour > 0 ? strLunchHour : 0) + "',";
+                            strQuery += "LunchHrsInMins=N'" + (dblLunchMins > 0 ? dblLunchMins : 0) + "',";
                             strQuery += "YearSettingId=N'" + YearsettingsID + "',";
                             strQuery += " Indate=N'" + strInDate + "' , Outdate=N'" + strOutDate + "',";
                             strQuery += " Inpunch=N'" + strInpunchType + "' , Outpunch=N'" + strOutpunchType + "',";
@@ -2195,8 +2195,8 @@ namespace TimecheckDataProcess
                     {
                         if (strPackageID.Length > 0)
                         {
-                            if (Convert.ToString(strPackageID[0]) != "")
-                                if (Convert.ToString(strPackageID[0]) == "155")
+                            if (strPackageID[0] != "")
+                                if (strPackageID[0] == "155")
                                     UpdateAttendance_NordaNix(inEmployee_Code_Id, dtCurrDate, 4, strAttndCode, strAttndCode2, strPunchInTime, strPunchOutTime, ShiftNo);
                         }
                     }
@@ -2212,9 +2212,9 @@ namespace TimecheckDataProcess
                     {
                         if (strPackageID.Length > 0)
                         {
-                            if (Convert.ToString(strPackageID[0]) != "")
+                            if (strPackageID[0] != "")
                             {
-                                if (Convert.ToString(strPackageID[0]) == "155")
+                                if (strPackageID[0] == "155")
                                     UpdateAttendance_NordaNix(inEmployee_Code_Id, dtCurrDate, 4, strAttndCode, strAttndCode2, strPunchInTime, strPunchOutTime, ShiftNo);
                             }
                         }
